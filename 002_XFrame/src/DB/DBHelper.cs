@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using XFrame.Data;
 using XFrame.Util;
+using _c = XFrame.Util.ValueConverter;
 
 namespace XFrame.DB
 {

@@ -15,6 +15,7 @@ using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.X509;
 using Org.BouncyCastle.Utilities.Encoders;
 using Org.BouncyCastle.Security;
+using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace XFrame.Security
 {

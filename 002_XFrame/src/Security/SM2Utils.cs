@@ -17,6 +17,8 @@ using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Math.EC;
 using Org.BouncyCastle.Utilities.Encoders;
 using XFrame.Util;
+using ValueChecker = XFrame.Util._v;
+using ECPoint = Org.BouncyCastle.Math.EC.ECPoint;
 
 namespace XFrame.Security
 {

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 
 using XFrame.Data;
+using _c = XFrame.Util.ValueConverter;
 
 namespace XFrame.Util
 {

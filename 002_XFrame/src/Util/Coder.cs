@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Text.RegularExpressions;
 using XFrame.Data;
+using ValueChecker = XFrame.Util._v;
 
 namespace XFrame.Util
 {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using _c = XFrame.Util.ValueConverter;
 
 namespace XFrame.Util
 {

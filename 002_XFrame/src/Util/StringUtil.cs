@@ -11,6 +11,7 @@ using System.Collections.Specialized;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
+using ValueChecker = XFrame.Util._v;
 
 namespace XFrame.Util
 {

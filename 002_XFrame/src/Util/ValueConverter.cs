@@ -17,6 +17,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using XFrame.Data;
+using ValueChecker = XFrame.Util._v;
 
 using Encoding = System.Text.Encoding;
 using File = System.IO.File;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 using System.Web;
 using XFrame.Data;
+using _c = XFrame.Util.ValueConverter;
 
 namespace XFrame.Util
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using XFrame.Util;
+using _c = XFrame.Util.ValueConverter;
 
 namespace XFrame.DB.Extend
 {
