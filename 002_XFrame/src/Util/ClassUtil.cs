@@ -526,7 +526,7 @@ namespace XFrame.Util
 
             foreach (Type type in infaces)
             {
-                if (type.GUID == parent.GUID)
+                if (type.GUID == parent.GUID && type.FullName == parent.FullName)
                 {
                     return type;
                 }
@@ -534,7 +534,7 @@ namespace XFrame.Util
 
             for (Type temp = source; _v.IsNotNull(temp) && temp != typeof(object); temp = temp.BaseType)
             {
-                if (temp.GUID == parent.GUID)
+                if (temp.GUID == parent.GUID && temp.FullName == parent.FullName)
                 {
                     return temp;
                 }
