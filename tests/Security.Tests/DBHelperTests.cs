@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.Data.Odbc;
 using System.Data.OleDb;
@@ -175,41 +174,23 @@ namespace Security.Tests
             dao.CloseDB();
         }
 
-        /// <summary>
-        /// Under Mono, System.Web replaces the configuration of the AppDomain that makes an HttpContext, so
-        /// the request runs in an AppDomain of its own.
-        /// </summary>
-        public class WebRequest : MarshalByRefObject
-        {
-            public void KeepOneConnection()
-            {
-                var db = Db.Create();
-                HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
-                var hsf = new HSFWeb();
-                Assert.Null(hsf.GetDBConnection());
-                hsf.SetDBConnection(db);
-                Assert.Same(db, hsf.GetDBConnection());
-                db.Open();
-
-                hsf.ClearSession();
-                Assert.Null(hsf.GetDBConnection());
-                Assert.Equal(ConnectionState.Closed, db.Connection.State);
-            }
-        }
-
         [Fact]
         public void WebSessionKeepsOneConnectionPerRequest()
         {
-            var domain = AppDomain.CreateDomain("web", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                var request = (WebRequest)domain.CreateInstanceAndUnwrap(typeof(WebRequest).Assembly.FullName, typeof(WebRequest).FullName);
-                request.KeepOneConnection();
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            Isolated.Run(() =>
+                         {
+                             var db = Db.Create();
+                             HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
+                             var hsf = new HSFWeb();
+                             Assert.Null(hsf.GetDBConnection());
+                             hsf.SetDBConnection(db);
+                             Assert.Same(db, hsf.GetDBConnection());
+                             db.Open();
+
+                             hsf.ClearSession();
+                             Assert.Null(hsf.GetDBConnection());
+                             Assert.Equal(ConnectionState.Closed, db.Connection.State);
+                         });
         }
     }
 }

@@ -139,10 +139,13 @@ namespace Security.Tests
                          StringUtil.HMACSHA256EncryptBase64("The quick brown fox jumps over the lazy dog", "key", Encoding.UTF8));
             Assert.Equal("0aff", StringUtil.GetBytesHex(new byte[] {10, 255}));
 
-            var parms = new Dictionary<string, object> {{"b", "x y"}, {"a", ""}};
-            Assert.Equal("b=x+y&a=", StringUtil.UrlEncodedFormEntity(parms));
-            Assert.Equal("b=x+y", StringUtil.UrlFormEntity(parms, true));
-            Assert.Equal("a=&b=x+y", StringUtil.UrlFormEntity(new SortedDictionary<string, object>(parms)));
+            Isolated.Run(() =>
+                         {
+                             var parms = new Dictionary<string, object> {{"b", "x y"}, {"a", ""}};
+                             Assert.Equal("b=x+y&a=", StringUtil.UrlEncodedFormEntity(parms));
+                             Assert.Equal("b=x+y", StringUtil.UrlFormEntity(parms, true));
+                             Assert.Equal("a=&b=x+y", StringUtil.UrlFormEntity(new SortedDictionary<string, object>(parms)));
+                         });
             var map = StringUtil.UrlParamsMap("p.aspx?x=1&y");
             Assert.Equal("1", map["x"]);
             Assert.Equal("", map["y"]);
