@@ -28,7 +28,7 @@ namespace XFrame.Util
         public static void CreateFolderFromFile(string file)
         {
             var folder = Path.GetDirectoryName(file);
-            if (_v.IsNotEmpty(folder) && !Directory.Exists(folder))
+            if (_v.IsNotEmpty(folder))
             {
                 Directory.CreateDirectory(folder);
             }
