@@ -94,14 +94,11 @@ namespace XFrame.Json
                 throw Error("cannot create " + type.FullName + ": " + ex.Message);
             }
 
-            _index++;
-            SkipWhiteSpace();
-            if (Peek() == '}')
+            if (!ReadStart('}'))
             {
-                _index++;
                 return instance;
             }
-            while (true)
+            do
             {
                 SkipWhiteSpace();
                 if (Peek() != '"')
@@ -137,20 +134,8 @@ namespace XFrame.Json
                 {
                     Read(typeof(object));
                 }
-
-                SkipWhiteSpace();
-                var c = Peek();
-                _index++;
-                if (c == '}')
-                {
-                    return instance;
-                }
-                if (c != ',')
-                {
-                    _index--;
-                    throw Error("',' or '}' expected");
-                }
-            }
+            } while (ReadNext('}'));
+            return instance;
         }
 
         private object ReadArray(Type type)
@@ -164,30 +149,12 @@ namespace XFrame.Json
             var elementType = metadata.IsArray ? type.GetElementType() : metadata.IsObject ? typeof(object) : metadata.ElementType ?? typeof(object);
 
             var items = new List<object>();
-            _index++;
-            SkipWhiteSpace();
-            if (Peek() == ']')
+            if (ReadStart(']'))
             {
-                _index++;
-            }
-            else
-            {
-                while (true)
+                do
                 {
                     items.Add(Read(elementType));
-                    SkipWhiteSpace();
-                    var c = Peek();
-                    _index++;
-                    if (c == ']')
-                    {
-                        break;
-                    }
-                    if (c != ',')
-                    {
-                        _index--;
-                        throw Error("',' or ']' expected");
-                    }
-                }
+                } while (ReadNext(']'));
             }
 
             if (metadata.IsArray)
@@ -320,6 +287,36 @@ namespace XFrame.Json
                         throw Error("bad escape '\\" + c + "'");
                 }
             }
+        }
+
+        /// <summary>
+        /// 跳过 '{' 或 '['; 随即结束 (空对象或空数组) 时返回 false
+        /// </summary>
+        private bool ReadStart(char close)
+        {
+            _index++;
+            SkipWhiteSpace();
+            if (Peek() != close)
+            {
+                return true;
+            }
+            _index++;
+            return false;
+        }
+
+        /// <summary>
+        /// 读取成员之间的 ',' (返回 true) 或结束符 (返回 false)
+        /// </summary>
+        private bool ReadNext(char close)
+        {
+            SkipWhiteSpace();
+            var c = Peek();
+            if (c != ',' && c != close)
+            {
+                throw Error("',' or '" + close + "' expected");
+            }
+            _index++;
+            return c == ',';
         }
 
         private bool ReadWord(string word)

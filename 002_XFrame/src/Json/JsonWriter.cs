@@ -67,14 +67,7 @@ namespace XFrame.Json
             }
             else if (data is DataTable)
             {
-                _builder.Append('[');
-                var rows = ((DataTable)data).Rows;
-                for (var i = 0; i < rows.Count; i++)
-                {
-                    if (i > 0) _builder.Append(',');
-                    WriteValue(rows[i]);
-                }
-                _builder.Append(']');
+                WriteValue(((DataTable)data).Rows);
             }
             else if (data is DataRow)
             {
