@@ -113,7 +113,7 @@ namespace Security.Tests
         {
             CreateTable("d4_item");
 
-            Assert.Contains(_db.GetTables().Rows.Cast<DataRow>(), r => "d4_item".Equals(r["table_name"]));
+            Assert.Contains(Db.Create().GetTables().Rows.Cast<DataRow>(), r => "d4_item".Equals(r["table_name"]));
             var columns = _db.GetColumns("d4_item").Rows.Cast<DataRow>().Select(r => r["column_name"]).ToArray();
             Assert.Equal(new object[] {"id", "name"}, columns);
             Assert.NotEmpty(_db.GetIndexes("d4_item").Rows);
@@ -171,6 +171,10 @@ namespace Security.Tests
             Assert.Null(dao.ExecuteDataSetByConfigKey("NoSuchKey", null));
             Assert.Equal(4, dao.Logger.EMessages.Count);
             Assert.Equal("指定Key的Sql脚本没配置", dao.Logger.EMessages.First().ToString());
+            var closed = dao.DB;
+            dao.CloseDB();
+            Assert.Equal(ConnectionState.Closed, closed.Connection.State);
+            Assert.NotSame(closed, dao.DB);
             dao.CloseDB();
         }
 

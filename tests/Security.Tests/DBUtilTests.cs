@@ -67,9 +67,10 @@ namespace Security.Tests
             Assert.Equal("+", DBUtil.PlusChar);
             Assert.Same(SqlClientFactory.Instance, DBUtil.GetFactoryInstance());
             Assert.Equal(SqlDbType.VarChar, DBUtil.GetDbType(typeof(string)));
-            var parameter = DBUtil.GetParameter("id", SqlDbType.Int);
-            Assert.IsType<SqlParameter>(parameter);
-            Assert.Equal("@id", parameter.ParameterName);
+            var parameter = DBUtil.GetParameter("name", SqlDbType.VarChar);
+            Assert.Equal("@name", parameter.ParameterName);
+            Assert.Equal(SqlDbType.VarChar, ((SqlParameter) parameter).SqlDbType);
+            Assert.Null(parameter.Value);
             Assert.Equal("SELECT * FROM t_person this_ WHERE this_.Name='a' ORDER BY person_id",
                          DBUtil.GetSelectSql(et, "WHERE this_.Name='a'", "ORDER BY person_id", 0, 10));
             Assert.StartsWith("INSERT INTO t_person (Name) VALUES (@Name);", DBUtil.GetInsertSql("t_person", "Name", "@Name"));

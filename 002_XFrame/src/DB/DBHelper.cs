@@ -654,6 +654,7 @@ namespace XFrame.DB
         /// <param name="tableType">表类型</param>
         /// <returns></returns>
         public DataTable GetTables(string tableType) {
+            TestConnect();
             DataTable dt = Connection.GetSchema("Tables");
             return dt;
         }

@@ -141,7 +141,7 @@ namespace XFrame.DB
             {
                 // The fallback adds the "@" prefix itself, so callers pass the bare name in both
                 // branches.
-                return new SqlParameter("@"+parameterName, dbType);
+                return new SqlParameter("@"+parameterName, (SqlDbType)dbType);
             }
             return Provider.CreateParameter(parameterName, dbType);
 

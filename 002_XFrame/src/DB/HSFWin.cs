@@ -16,6 +16,13 @@ namespace XFrame.DB
 		}
 
 		public void ClearSession()
-		{}
+		{
+			var connection = GetDBConnection();
+			if (connection != null)
+			{
+				connection.Close();
+				SetDBConnection(null);
+			}
+		}
 	}
 }
