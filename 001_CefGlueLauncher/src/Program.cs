@@ -28,7 +28,7 @@ namespace CefGlue.Launcher
                 string[] newArgs = new string[args.Length + 2];
                 for (int i = 0; i < args.Length; i++)
                 {
-                    newArgs[i] = args[i];
+                    newArgs[i] = args[i].Contains(" ") ? '"' + args[i] + '"' : args[i];
                 }
                 newArgs[args.Length] = "--ppapi-out-of-process";
                 newArgs[args.Length + 1] = "--register-pepper-plugins=" + '"' + Plugin + ";application/x-shockwave-flash" + '"';

@@ -114,6 +114,7 @@ namespace Security.Tests
             CreateTable("d4_item");
 
             Assert.Contains(Db.Create().GetTables().Rows.Cast<DataRow>(), r => "d4_item".Equals(r["table_name"]));
+            Assert.DoesNotContain(_db.GetTables("VIEW").Rows.Cast<DataRow>(), r => "d4_item".Equals(r["table_name"]));
             var columns = _db.GetColumns("d4_item").Rows.Cast<DataRow>().Select(r => r["column_name"]).ToArray();
             Assert.Equal(new object[] {"id", "name"}, columns);
             Assert.NotEmpty(_db.GetIndexes("d4_item").Rows);

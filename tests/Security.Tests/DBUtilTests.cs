@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.IO;
 using System.Reflection;
 using Npgsql;
 using XFrame.DB;
@@ -76,8 +77,8 @@ namespace Security.Tests
             Assert.StartsWith("INSERT INTO t_person (Name) VALUES (@Name);", DBUtil.GetInsertSql("t_person", "Name", "@Name"));
             Assert.EndsWith("select @@IDENTITY;", DBUtil.GetInsertSql("t_person", "Name", "@Name"));
             var parameters = new List<IDbDataParameter>();
-            Assert.Equal(" person_id=42", DBUtil.GetUpdateLimit(new Person {ID = 42}, et, parameters));
-            Assert.Empty(parameters);
+            Assert.Equal(" person_id=@person_id", DBUtil.GetUpdateLimit(new Person {ID = 42}, et, parameters));
+            Assert.Equal(42, Assert.Single(parameters).Value);
             Assert.Equal(7, DBUtil.ToPropertyValue(7, null));
             Assert.Equal(7, DBUtil.ToDbValue(null, 7));
             Assert.Throws<NullReferenceException>(() => DBUtil.Sysdate);
@@ -107,6 +108,17 @@ namespace Security.Tests
                 DBUtil.SetProvider(null);
             }
             Assert.Equal("@", DBUtil.ParametePrefixChar);
+        }
+
+        [Fact]
+        public void ProviderNamedInTheSettingIsLoadedFromTheApplicationFolder()
+        {
+            var config = Path.GetTempFileName();
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"DBProvider\" " +
+                                      "value=\"Security.Tests,Security.Tests.DBUtilTests+PostgresProvider\" /></appSettings></configuration>");
+            var setup = new AppDomainSetup {ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config};
+            Isolated.Run(() => Assert.Equal(":", DBUtil.ParametePrefixChar), setup);
+            File.Delete(config);
         }
 
         [Fact]

@@ -25,9 +25,9 @@ namespace Security.Tests
             }
         }
 
-        public static void Run(CrossAppDomainDelegate code)
+        public static void Run(CrossAppDomainDelegate code, AppDomainSetup setup = null)
         {
-            var domain = AppDomain.CreateDomain("isolated", null, AppDomain.CurrentDomain.SetupInformation);
+            var domain = AppDomain.CreateDomain("isolated", null, setup ?? AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 var runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);

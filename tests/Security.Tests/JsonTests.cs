@@ -168,6 +168,8 @@ namespace Security.Tests
             table.Rows.Add("1", "a");
             Assert.Equal("{\"id\":\"1\", \"name\":\"a\",\"b\":\"2\"}", JsonUtil.DataRowToJson(table.Rows[0], "\"b\":\"2\""));
             Assert.Equal("{\"id\":\"1\", \"name\":\"a\",\"b\":\"2\"}", JsonUtil.DataRowToJson(table.Rows[0], ",\"b\":\"2\""));
+            table.Rows.Add("2", "say \"hi\"\n");
+            Assert.Equal("{\"id\":\"2\", \"name\":\"say \\\"hi\\\"\\n\"}", JsonUtil.DataRowToJson(table.Rows[1], null));
         }
     }
 }

@@ -25,6 +25,13 @@ namespace Security.Tests
             public int Size { get; set; }
         }
 
+        public class Settings
+        {
+            public int? Limit { get; set; }
+            public DayOfWeek Day { get; set; }
+            public int Count { get; set; }
+        }
+
         [Fact]
         public void TypesAndInstancesAreFoundAndValuesCopied()
         {
@@ -45,6 +52,11 @@ namespace Security.Tests
             Assert.Equal(1, target.Id);
             Assert.Equal("a", target.Name);
             Assert.Equal(0, target.Size);
+            var settings = new Settings {Count = 3};
+            ClassUtil.SetValues(settings, new Dictionary<string, string> {{"Limit", "5"}, {"Day", "Friday"}, {"Count", null}});
+            Assert.Equal(5, settings.Limit);
+            Assert.Equal(DayOfWeek.Friday, settings.Day);
+            Assert.Equal(0, settings.Count);
             ClassUtil.SetPropertyValue(target, "Name", "b");
             Assert.Equal("b", ClassUtil.GetPropertyValue(target, "Name"));
             Assert.Null(ClassUtil.GetPropertyValue(target, "Missing"));
@@ -89,6 +101,7 @@ namespace Security.Tests
             Assert.Equal("2", EnumHelper.GetNameVlaueCollection(typeof(Gender))["未知"]);
             Assert.Equal("Other", EnumHelper.EnumToString(Gender.Other));
             Assert.Null(EnumHelper.EnumToString((Gender)9));
+            Assert.Equal("9", EnumHelper.GetDescription((Gender)9));
             Assert.Equal(Gender.Female, EnumHelper.StringToEnum<Gender>("1"));
             Assert.Equal(Gender.Other, EnumHelper.StringToEnum("", Gender.Other));
             Assert.Throws<ArgumentException>(() => EnumHelper.StringToEnum<Gender>("male"));
@@ -108,11 +121,13 @@ namespace Security.Tests
             Assert.False(ResourceUtil.SaveAs("missing.txt", Path.Combine(folder, "missing.txt")));
             Assert.True(ResourceUtil.SaveFiles("Security.Tests.Resources", folder));
             Assert.Equal("XFrame resource", File.ReadAllText(Path.Combine(folder, "sample.txt")));
+            Assert.True(ResourceUtil.SaveFiles("Resources", Path.Combine(folder, "two")));
+            Assert.Equal("XFrame resource", File.ReadAllText(Path.Combine(folder, "two", "sample.txt")));
             Directory.Delete(folder, true);
         }
 
         [Fact]
-        public void EnvironmentFoldersAndCommands()
+        public async System.Threading.Tasks.Task EnvironmentFoldersAndCommands()
         {
             Assert.EndsWith(Path.DirectorySeparatorChar.ToString(), EnvironmentUtil.FolderPath4App);
             Assert.True(Directory.Exists(EnvironmentUtil.FolderPath4App));
@@ -121,6 +136,9 @@ namespace Security.Tests
             Assert.StartsWith(EnvironmentUtil.FolderPath4App, EnvironmentUtil.FolderPath4Plugin);
             Assert.NotEmpty(EnvironmentUtil.ProcessName);
             Assert.Equal("hello world\n", EnvironmentUtil.RunCmdAndGet("echo hello world"));
+            var run = System.Threading.Tasks.Task.Run(() => EnvironmentUtil.RunCmdAndGet("head -c 200000 /dev/zero >&2; echo done"));
+            Assert.Same(run, await System.Threading.Tasks.Task.WhenAny(run, System.Threading.Tasks.Task.Delay(30000)));
+            Assert.Equal("done\n", await run);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Text;
 using XFrame.Data;
 using XFrame.Util;
@@ -49,7 +50,7 @@ namespace Security.Tests
         public void NullEmptyAndDateRules()
         {
             Assert.True(_v.IsNull(DBNull.Value) && _v.IsEmpty((object)"") && _v.IsEmpty(" ") && _v.IsEmpty(int.MinValue));
-            Assert.True(_v.IsEmpty(new object[] {"", null}) && !_v.IsEmpty(new object[] {"", "x"}));
+            Assert.True(_v.IsEmpty(new object[] {"", null}) && !_v.IsEmpty(new object[] {"", "x"}) && !_v.IsEmpty(new object[] {1}));
             Assert.True(_v.IsNull(DateTime.MinValue) && !_v.IsNull(new DateTime(2000, 1, 1)));
             Assert.True(_v.IsMinDate(Define.MIN_DATETIME) && _v.IsMaxDate(Define.MAX_DATETIME));
             Assert.True(_v.IsValidDate("2020-02-29") && !_v.IsValidDate("2020-02-30"));
@@ -89,6 +90,7 @@ namespace Security.Tests
             Assert.Equal("true", ValueConverter.ConvertInDoubleQuotation(true));
             Assert.Equal("'a','b'", ValueConverter.ConvertInSQLData("a,b"));
             Assert.Equal("'a'", ValueConverter.ConvertInSQLData("'a'"));
+            Assert.Equal("'O''Brien','Smith'", ValueConverter.ConvertInSQLData("O'Brien,Smith"));
             Assert.Equal("O''Brien", ValueConverter.ConvertQuotation("O'Brien"));
             Assert.Equal("&lt;b&gt;&amp;&nbsp;&quot;<BR>", ValueConverter.FormatHtml("<b>& \"\n"));
             Assert.Equal("a&#34;b", ValueConverter.ConvertDoubleQuotation("a\"b"));
@@ -109,6 +111,10 @@ namespace Security.Tests
             Assert.Equal("中文", ValueConverter.FromBase64String(ValueConverter.ToBase64String("中文")));
             Assert.Null(ValueConverter.FromBase64String("!!"));
             Assert.Equal("00414E2D", ValueConverter.EncodeUCS2("A中"));
+            Assert.Equal(string.Concat(Enumerable.Repeat("0041", 128)), ValueConverter.EncodeUCS2(new string('A', 128)));
+            ValueConverter.Logger.Clear();
+            ValueConverter.Base64StringToFile(file + ".bin", "not base64!");
+            Assert.Single(ValueConverter.Logger.EMessages);
             Assert.Equal("A中", ValueConverter.DecodeUCS2("00414E2D\r\nOK"));
             Assert.Equal("非法字符串无法解析！", ValueConverter.DecodeUCS2("00G1"));
 
@@ -157,6 +163,7 @@ namespace Security.Tests
             Assert.Equal("张*", "张三".NameDataMasking());
             Assert.Equal("ABC****HIJK", "ABCDEFGHIJK".TextDataMasking(3, 4));
             Assert.Equal("AB", "AB".TextDataMasking(3, 1));
+            Assert.Equal("ABCDE", "ABCDE".TextDataMasking(3, 4));
             Assert.Equal("abc...", "abcdef".StringTruncat(3, "..."));
             Assert.Equal("aXYcd", StringUtil.ReplaceCharacterInSpecificLocations("abcd", 2, "XY"));
             Assert.Equal("'a','b'", new[] {"a", "b"}.MergeStringArrayWithSign("'"));

@@ -351,6 +351,7 @@ namespace XFrame.DB
                 }
                 catch (Exception ex){
                     LoggingException(ex);
+                    _trans = null;
                     return false;
                 }
             }
@@ -367,8 +368,8 @@ namespace XFrame.DB
         public int Execute(string sql, IDbDataParameter[] parameters) {
             int result = 0;
             try{
-                var cmd = CreateDbCommand(sql, parameters);
-                result = cmd.ExecuteNonQuery();
+                using (var cmd = CreateDbCommand(sql, parameters))
+                    result = cmd.ExecuteNonQuery();
             }
             catch (ThreadAbortException abortE) {
                 Logger.Debug("DBHelper.Execute", abortE.Message, abortE);
@@ -542,10 +543,10 @@ namespace XFrame.DB
             int nRet = 0;
             IDbCommand cmd;
             try{
-                cmd = CreateDbCommand(sql, parameters);
-                cmd.CommandType = CommandType.StoredProcedure;
-                nRet = cmd.ExecuteNonQuery();
-                cmd.Dispose();
+                using (cmd = CreateDbCommand(sql, parameters)){
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    nRet = cmd.ExecuteNonQuery();
+                }
             }
             catch (ThreadAbortException abortE)
             {
@@ -655,7 +656,7 @@ namespace XFrame.DB
         /// <returns></returns>
         public DataTable GetTables(string tableType) {
             TestConnect();
-            DataTable dt = Connection.GetSchema("Tables");
+            DataTable dt = Connection.GetSchema("Tables", new string[] {null, null, null, tableType});
             return dt;
         }
 

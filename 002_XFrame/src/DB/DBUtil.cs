@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Reflection;
 using XFrame.Data;
 using XFrame.DB.Extend;
@@ -57,17 +58,18 @@ namespace XFrame.DB
                               }
                           }
                       }
-                      // Load and creation failures are swallowed, and a type that is not an
+                      // A relative assembly file is looked up in the application's folder. Load and
+                      // creation failures are logged in Logger.EMessages, and a type that is not an
                       // IDBProvider also gives null. While _provider stays null, this lookup runs
                       // again on every access.
                       try
                       {
-                             var dllAssembly = System.Reflection.Assembly.LoadFile(assembly);
+                             var dllAssembly = System.Reflection.Assembly.LoadFile(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, assembly));
                               objDBProvider = dllAssembly.CreateInstance(providerString);
                       }
-                      catch
+                      catch (System.Exception ex)
                       {
-
+                          Logger.Error(ex);
                       }
                       _provider = objDBProvider as IDBProvider;
                   
@@ -179,11 +181,12 @@ namespace XFrame.DB
         {
             if (Provider == null)
             {
-                // The fallback needs a property named ID. Its value is written straight into the
-                // SQL text and paramers is left untouched, so column Id with value 42 gives "
-                // Id=42".
-                PropertyColumn pk = et.GetByProperty("ID");
-                string whereSql = string.Format(" {0}={1}", pk.ColumnName, pk.Property.GetValue(data, null));
+                // The fallback needs a property named ID, whatever its case. Its value goes into a
+                // parameter added to paramers, so column Id with value 42 gives " Id=@Id".
+                PropertyColumn pk = et.PropertyColumns.Values.FirstOrDefault(p => string.Equals(p.PropertyName, "ID", System.StringComparison.OrdinalIgnoreCase));
+                IDbDataParameter parameter = new SqlParameter("@" + pk.ColumnName, pk.Property.GetValue(data, null));
+                paramers.Add(parameter);
+                string whereSql = string.Format(" {0}={1}", pk.ColumnName, parameter.ParameterName);
                 return whereSql;
             }
             return Provider.GetUpdateLimit(data, et, paramers);

@@ -51,11 +51,11 @@ namespace XFrame.Json
                 {
                     if (j != 0)
                     {
-                        sb.AppendFormat(", \"{0}\":\"{1}\"", dt.Columns[j].ColumnName.ToLower(), dt.Rows[i][j]);
+                        sb.AppendFormat(", \"{0}\":{1}", dt.Columns[j].ColumnName.ToLower(), ObjectToJson(Convert.ToString(dt.Rows[i][j])));
                     }
                     else
                     {
-                        sb.AppendFormat("\"{0}\":\"{1}\"", dt.Columns[j].ColumnName.ToLower(), dt.Rows[i][j]);
+                        sb.AppendFormat("\"{0}\":{1}", dt.Columns[j].ColumnName.ToLower(), ObjectToJson(Convert.ToString(dt.Rows[i][j])));
                     }
                 }
                 sb.Append("}");
@@ -81,11 +81,11 @@ namespace XFrame.Json
             {
                 if (i != 0)
                 {
-                    sb.AppendFormat(", \"{0}\":\"{1}\"", dr.Table.Columns[i].ColumnName.ToLower(), dr[i]);
+                    sb.AppendFormat(", \"{0}\":{1}", dr.Table.Columns[i].ColumnName.ToLower(), ObjectToJson(Convert.ToString(dr[i])));
                 }
                 else
                 {
-                    sb.AppendFormat("\"{0}\":\"{1}\"", dr.Table.Columns[i].ColumnName.ToLower(), dr[i]);
+                    sb.AppendFormat("\"{0}\":{1}", dr.Table.Columns[i].ColumnName.ToLower(), ObjectToJson(Convert.ToString(dr[i])));
                 }
             }
             sb.Append("}");
@@ -135,10 +135,10 @@ namespace XFrame.Json
             {
                 if (i == 0)
                 {
-                    sb.AppendFormat("\"{0}\":\"{1}\"", dt.Columns[i].ColumnName.ToLower(), dr[i]);
+                    sb.AppendFormat("\"{0}\":{1}", dt.Columns[i].ColumnName.ToLower(), ObjectToJson(Convert.ToString(dr[i])));
                 }
                 else
-                    sb.AppendFormat(", \"{0}\":\"{1}\"", dt.Columns[i].ColumnName.ToLower(), dr[i]);
+                    sb.AppendFormat(", \"{0}\":{1}", dt.Columns[i].ColumnName.ToLower(), ObjectToJson(Convert.ToString(dr[i])));
             }
             if (!string.IsNullOrEmpty(joinOtherFields)) sb.AppendFormat("{0}{1}", joinOtherFields.Trim().Substring(0, 1) == "," ? "" : ",", joinOtherFields);
             sb.Append("}");

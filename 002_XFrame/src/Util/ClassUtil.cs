@@ -5,7 +5,9 @@ using System.Web;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.ComponentModel;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 
 using XFrame.Data;
 using _c = XFrame.Util.ValueConverter;
@@ -195,6 +197,9 @@ namespace XFrame.Util
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
+                    // Types that did load are still returned.
+                    if (ex is ReflectionTypeLoadException)
+                        retResult.AddRange(((ReflectionTypeLoadException)ex).Types.Where(t => t != null));
                 }
             }
 
@@ -631,7 +636,7 @@ namespace XFrame.Util
 
                 foreach (PropertyInfo property in properties)
                 {
-                    if (property.PropertyType.IsPublic && property.CanRead)
+                    if (property.PropertyType.IsPublic && property.CanRead && property.GetIndexParameters().Length == 0)
                     {
                         object value = property.GetValue(data, null);
 
@@ -679,7 +684,12 @@ namespace XFrame.Util
                     {
                         if (values.ContainsKey(property.Name))
                         {
-                            object _temp_value = Convert.ChangeType(values[property.Name], property.PropertyType);
+                            // A nullable property takes its underlying type, an enum is parsed from its
+                            // name or number, and null leaves a value type at its default.
+                            Type _temp_type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                            object _temp_value = values[property.Name] == null ? null
+                                : _temp_type.IsEnum ? Enum.Parse(_temp_type, values[property.Name].ToString())
+                                : Convert.ChangeType(values[property.Name], _temp_type);
 
                             property.SetValue(data, _temp_value, null);
                         }
@@ -1058,7 +1068,17 @@ namespace XFrame.Util
 
             foreach (AssemblyName name in names)
             {
-                Assembly refFile = System.Reflection.Assembly.Load(name);
+                Assembly refFile;
+                try
+                {
+                    refFile = System.Reflection.Assembly.Load(name);
+                }
+                catch (FileNotFoundException ex)
+                {
+                    // A dependency that is not present is skipped.
+                    Logger.Error(ex);
+                    continue;
+                }
 
                 if (!assemblies.Contains(refFile))
                 {
@@ -1329,7 +1349,7 @@ namespace XFrame.Util
 
         #region 查找类型
 
-        private static Dictionary<string, Type> m_CacheTypes = new Dictionary<string, Type>();
+        private static ConcurrentDictionary<string, Type> m_CacheTypes = new ConcurrentDictionary<string, Type>();
 
         /// <summary>
         /// 查找类型,如果是<->或者[],那么数据类型名称即定义的名称,如果需要有assembly的信息则使用"string, BPS85"
@@ -1380,13 +1400,13 @@ namespace XFrame.Util
 
                     for (int i = 0; i < asms.Length; i++)
                     {
-                        Type[] ttt = asms[i].GetTypes();
+                        List<Type> ttt = FindTypes(asms[i]);
                         foreach (Type t in ttt)
                         {
                             if (_c.Type2String(t) == strType)
                             {
                                 type = t;
-                                m_CacheTypes.Add(strType, type);
+                                m_CacheTypes[strType] = type;
                                 break;
                             }
                         }

@@ -133,8 +133,7 @@ namespace XFrame.Util
         {
             byte[] btKey = Encoding.UTF8.GetBytes(DES_KEY);
             byte[] btIv = Encoding.UTF8.GetBytes(DES_VECTOR);
-            var dcsp = new DESCryptoServiceProvider();
-
+            using (var dcsp = new DESCryptoServiceProvider())
             using (var ms = new MemoryStream())
             {
                 var inData = Encoding.UTF8.GetBytes(data);
@@ -164,7 +163,7 @@ namespace XFrame.Util
         {
             byte[] btKey = Encoding.UTF8.GetBytes(DES_KEY);
             byte[] btIv = Encoding.UTF8.GetBytes(DES_VECTOR);
-            var dcsp = new DESCryptoServiceProvider();
+            using (var dcsp = new DESCryptoServiceProvider())
             using (var ms = new MemoryStream())
             {
                 try
@@ -328,6 +327,7 @@ namespace XFrame.Util
 
                 CStream.FlushFinalBlock();
                 encryptText = Convert.ToBase64String(MStream.ToArray()); //加密后的byte数组
+                descsp.Dispose();
             }
             catch
             {
@@ -374,6 +374,7 @@ namespace XFrame.Util
                 UTF8Encoding utf8Encod = new UTF8Encoding();
 
                 decryptText = utf8Encod.GetString(mStream.ToArray());
+                descsp.Dispose();
             }
             catch
             {
@@ -435,6 +436,7 @@ namespace XFrame.Util
 
                 // Fill the salt with cryptographically strong byte values.
                 rng.GetNonZeroBytes(saltBytes);
+                rng.Dispose();
             }
             var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
             var plainTextWithSaltBytes = new byte[plainTextBytes.Length + saltBytes.Length];
@@ -480,6 +482,7 @@ namespace XFrame.Util
 
             // Compute hash value of our plain text with appended salt.
             var hashBytes = hash.ComputeHash(plainTextWithSaltBytes);
+            hash.Dispose();
 
             // Create array which will hold hash and original salt bytes.
             var hashWithSaltBytes = new byte[hashBytes.Length + saltBytes.Length];

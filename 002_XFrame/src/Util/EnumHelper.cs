@@ -26,7 +26,10 @@ namespace XFrame.Util
         {
             // The enum value's name is used to look up the matching public static field. The first
             // DescriptionAttribute on that field is returned, or the plain name if there is none.
+            // A combination of flags or a value without a named constant has no such field and
+            // gives its ToString text.
             System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());
+            if (field == null) return value.ToString();
             DescriptionAttribute[] attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
             return attributes.Length > 0 ? attributes[0].Description : value.ToString();
         }

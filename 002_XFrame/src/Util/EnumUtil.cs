@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using XFrame.Data;
@@ -13,8 +14,8 @@ namespace XFrame.Util
     {
 
         #region 私有成员
-        private static Dictionary<Type, Dictionary<string, Object>> _enumValues = new Dictionary<Type, Dictionary<string, Object>>();
-        private static Dictionary<Enum, EnumDescriptionAttribute> _enumDescriptions = new Dictionary<Enum, EnumDescriptionAttribute>();
+        private static ConcurrentDictionary<Type, Dictionary<string, Object>> _enumValues = new ConcurrentDictionary<Type, Dictionary<string, Object>>();
+        private static ConcurrentDictionary<Enum, EnumDescriptionAttribute> _enumDescriptions = new ConcurrentDictionary<Enum, EnumDescriptionAttribute>();
 
         #endregion
         #region 私有方法
@@ -23,7 +24,6 @@ namespace XFrame.Util
             if (!_enumValues.ContainsKey(type))
             {
                 Dictionary<string, Object> values = new Dictionary<string, object>();
-                _enumValues.Add(type, values);
                 string[] names = Enum.GetNames(type);
                 foreach (string name in names)
                 {
@@ -54,7 +54,7 @@ namespace XFrame.Util
                         //如果描述不为空
                         if (_v.IsNotEmpty(edt.Description)) {
                             if (!_enumDescriptions.ContainsKey(enumItem))
-                                _enumDescriptions.Add(enumItem, edt);
+                                _enumDescriptions.TryAdd(enumItem, edt);
                         }
                     }
                     //如果说描述为空，则添加 Name 到 Description
@@ -63,16 +63,18 @@ namespace XFrame.Util
                         List<DescriptionAttribute> descs = ClassUtil.FindAttributes<DescriptionAttribute>(fi);
                         if (descs.Count > 0)
                         {
-                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(name, descs[0].Description);
-                            _enumDescriptions.Add(enumItem, descEnumAttr);
+                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(items.Count > 0 ? items[0].Value : name, descs[0].Description);
+                            _enumDescriptions.TryAdd(enumItem, descEnumAttr);
                         }
                         else
                         {
-                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(name, name);
-                            _enumDescriptions.Add(enumItem, descEnumAttr);
+                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(items.Count > 0 ? items[0].Value : name, name);
+                            _enumDescriptions.TryAdd(enumItem, descEnumAttr);
                         }
                     }
                 }
+                //填满后才放入缓存，其它线程不会读到一半的值
+                _enumValues.TryAdd(type, values);
             }
         }
         private static void GenerateCache<T>()

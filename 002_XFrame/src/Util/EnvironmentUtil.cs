@@ -202,6 +202,8 @@ namespace XFrame.Util
             p.StartInfo.Arguments = "/c " + instruct;
 
             p.Start();
+            // Standard error is read in the background, so a full pipe never stops the command.
+            p.BeginErrorReadLine();
 
             var res = p.StandardOutput.ReadToEnd();
 

@@ -21,12 +21,13 @@ namespace XFrame.Util
 		public static bool SaveFiles(Assembly assembly,string like,string path)
 		{
 			var names = GetFiles(assembly);
+			bool result = true;
 			foreach(string name in names)
 			{
 				if(name.IndexOf(like,StringComparison.OrdinalIgnoreCase) >=0)
 				{
 					//除去ns前缀
-					var to = name.Substring(like.Length);
+					var to = name.Substring(name.IndexOf(like,StringComparison.OrdinalIgnoreCase) + like.Length);
                     if(to.StartsWith("."))
                     {
                     	to=to.Substring(1);
@@ -34,10 +35,11 @@ namespace XFrame.Util
 					
 					to = FileUtil.CombinePath(path,to);
 					
-					SaveAs(assembly, name, to);
+					if (!SaveAs(assembly, name, to))
+						result = false;
 				}
 			}
-			return true;
+			return result;
 		}
 		
 		public static bool SaveFiles(string like, string path)

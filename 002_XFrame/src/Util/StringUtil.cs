@@ -230,6 +230,7 @@ namespace XFrame.Util
             // The text is hashed as UTF-8, and each of the 16 digest bytes becomes two lowercase
             // hex digits, 32 characters in all.
             byte[] data = md5Hasher.ComputeHash(Encoding.UTF8.GetBytes(srcText));
+            md5Hasher.Dispose();
 
             var sBuilder = new StringBuilder();
 
@@ -483,10 +484,10 @@ namespace XFrame.Util
         public static string TextDataMasking(this string src, int preLength, int endLength)
         {
             if (src.Length < preLength) return src;
-            if (src.Length < endLength) return src;
+            if (src.Length < preLength + endLength) return src;
             // Keeps preLength leading and endLength trailing characters and stars the middle. For
             // example, "ABCDEFGHIJK" with 3 and 4 gives "ABC" padded to 7 as "ABC****" plus
-            // "HIJK". A string shorter than either length comes back unmasked.
+            // "HIJK". A string shorter than both lengths together comes back unmasked.
             return src.Substring(0, preLength).PadRight(src.Length - endLength, '*') + src.Substring(src.Length - endLength);
         }
 	}

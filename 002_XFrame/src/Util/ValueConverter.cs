@@ -184,11 +184,11 @@ namespace XFrame.Util
         {
             if (ValueChecker.IsEmpty(data)) return string.Empty;
             string result = data;
-            // Text that already contains an apostrophe is assumed to be quoted and is returned
-            // unchanged. Otherwise "a,b" becomes "'a','b'".
-            if (result.IndexOf("'", StringComparison.OrdinalIgnoreCase) < 0)
+            // Text that starts and ends with an apostrophe is assumed to be quoted and is returned
+            // unchanged. Otherwise "a,b" becomes "'a','b'" and "O'Brien" becomes "'O''Brien'".
+            if (!(result.StartsWith("'", StringComparison.Ordinal) && result.EndsWith("'", StringComparison.Ordinal)))
             {
-                result = "'" + result.Replace(",", "','") + "'";
+                result = "'" + ConvertQuotation(result).Replace(",", "','") + "'";
             }
             return result;
         }
@@ -824,9 +824,8 @@ namespace XFrame.Util
         public static string EncodeUCS2(string data)
         {
             var textArgument = new StringBuilder();
-            // The "000800" prefix and the two-digit byte count form an 8-character header that the
-            // Remove below strips again. This holds only when the count is below 256, so that it
-            // prints as two hex digits.
+            // The "000800" prefix and the byte count (two hex digits or more) form a header that the
+            // Remove below strips again.
             textArgument.Append("000800");
             byte[] bytes = Encoding.Unicode.GetBytes(data);
             textArgument.Append(bytes.Length.ToString("X2"));
@@ -837,7 +836,7 @@ namespace XFrame.Util
                 textArgument.Append(bytes[i + 1].ToString("X2"));
                 textArgument.Append(bytes[i].ToString("X2"));
             }
-            textArgument = textArgument.Remove(0, 8);
+            textArgument = textArgument.Remove(0, 6 + bytes.Length.ToString("X2").Length);
             return textArgument.ToString();
         }
 
@@ -982,7 +981,9 @@ namespace XFrame.Util
             // The whole stream is read from its start and then closed, so the caller cannot use it
             // afterwards. Its length must fit in an int.
             file.Position = 0;
-            file.Read(bytes, 0, (int)file.Length);
+            int read = 0, count;
+            while (read < bytes.Length && (count = file.Read(bytes, read, bytes.Length - read)) > 0)
+                read += count;
             file.Close();
             result = Convert.ToBase64String(bytes);
             return result;
@@ -1008,16 +1009,19 @@ namespace XFrame.Util
             {
 
                 // Spaces are turned into '+', which is a Base64 digit, before decoding.
-                // FileMode.Create overwrites an existing file, and every exception is ignored.
+                // FileMode.Create overwrites an existing file, and every exception is recorded in
+                // Logger.EMessages.
                 base64 = base64.Replace(' ', '+');
                 var ms = new MemoryStream(Convert.FromBase64String(base64));
-                FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
-                byte[] bytes = ms.ToArray();
-                fs.Write(bytes, 0, bytes.Length);
-                fs.Close();
+                using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    byte[] bytes = ms.ToArray();
+                    fs.Write(bytes, 0, bytes.Length);
+                }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.Error("ValueConverter.Base64StringToFile", filePath, e);
             }
         }
         #endregion

@@ -60,7 +60,7 @@ namespace XFrame.Util
 			{
 				return true;
 			}
-			foreach (string sStr in item)
+			foreach (object sStr in item)
 			{
 				if (IsNotEmpty(sStr))
 				{

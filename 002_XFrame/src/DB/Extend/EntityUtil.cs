@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using XFrame.DB.Attributes;
@@ -8,7 +9,7 @@ namespace XFrame.DB.Extend
 {
 	public static class EntityUtil
 	{
-		private static Dictionary<Type, EntityTable> _entityColumns = new Dictionary<Type, EntityTable>();
+		private static ConcurrentDictionary<Type, EntityTable> _entityColumns = new ConcurrentDictionary<Type, EntityTable>();
 
 		public static EntityTable GetPropertyColumns(Type type)
 		{
