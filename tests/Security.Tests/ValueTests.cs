@@ -157,6 +157,7 @@ namespace Security.Tests
             Assert.Equal("", map["y"]);
             Assert.Empty(StringUtil.UrlParamsMap("p.aspx"));
             Assert.Equal("1", StringUtil.UrlParamsMapValue("p.aspx?x=1", "x"));
+            Assert.Equal("YQ==", StringUtil.UrlParamsMapValue("p.aspx?s=YQ==", "s"));
             Assert.Equal(string.Empty, StringUtil.UrlParamsMapValue("p.aspx", "x"));
 
             Assert.Equal("张**", "张三丰".NameDataMasking());

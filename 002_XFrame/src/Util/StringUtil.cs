@@ -428,10 +428,10 @@ namespace XFrame.Util
             string[] paramsExp = paramsValue.Split('&');
             foreach (string exp in paramsExp)
             {
-                // Only the text between the first and second '=' is kept as the value, and nothing
-                // is URL-decoded. So "p.aspx?x=1&y" gives x="1" and y="", and a '#' fragment stays
+                // Everything after the first '=' is the value, and nothing is URL-decoded. So
+                // "p.aspx?x=1&y&s=YQ==" gives x="1", y="" and s="YQ==", and a '#' fragment stays
                 // part of the last value.
-                string[] keyValue = exp.Split('=');
+                string[] keyValue = exp.Split(new[] {'='}, 2);
                 string key = keyValue[0];
                 string value = string.Empty;
                 if (keyValue.Length > 1) value = keyValue[1];
