@@ -686,10 +686,11 @@ namespace XFrame.Util
                         {
                             // A nullable property takes its underlying type, an enum is parsed from its
                             // name or number, and null leaves a value type at its default.
+                            object _raw_value = values[property.Name];
                             Type _temp_type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                            object _temp_value = values[property.Name] == null ? null
-                                : _temp_type.IsEnum ? Enum.Parse(_temp_type, values[property.Name].ToString())
-                                : Convert.ChangeType(values[property.Name], _temp_type);
+                            object _temp_value = _raw_value == null ? null
+                                : _temp_type.IsEnum ? Enum.Parse(_temp_type, _raw_value.ToString())
+                                : Convert.ChangeType(_raw_value, _temp_type);
 
                             property.SetValue(data, _temp_value, null);
                         }

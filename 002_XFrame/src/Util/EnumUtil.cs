@@ -60,15 +60,16 @@ namespace XFrame.Util
                     //如果说描述为空，则添加 Name 到 Description
                     if (!_enumDescriptions.ContainsKey(enumItem))
                     {
+                        string enumValue = items.Count > 0 ? items[0].Value : name;
                         List<DescriptionAttribute> descs = ClassUtil.FindAttributes<DescriptionAttribute>(fi);
                         if (descs.Count > 0)
                         {
-                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(items.Count > 0 ? items[0].Value : name, descs[0].Description);
+                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(enumValue, descs[0].Description);
                             _enumDescriptions.TryAdd(enumItem, descEnumAttr);
                         }
                         else
                         {
-                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(items.Count > 0 ? items[0].Value : name, name);
+                            EnumDescriptionAttribute descEnumAttr = new EnumDescriptionAttribute(enumValue, name);
                             _enumDescriptions.TryAdd(enumItem, descEnumAttr);
                         }
                     }

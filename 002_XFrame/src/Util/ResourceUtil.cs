@@ -24,10 +24,11 @@ namespace XFrame.Util
 			bool result = true;
 			foreach(string name in names)
 			{
-				if(name.IndexOf(like,StringComparison.OrdinalIgnoreCase) >=0)
+				int at = name.IndexOf(like,StringComparison.OrdinalIgnoreCase);
+				if(at >=0)
 				{
 					//除去ns前缀
-					var to = name.Substring(name.IndexOf(like,StringComparison.OrdinalIgnoreCase) + like.Length);
+					var to = name.Substring(at + like.Length);
                     if(to.StartsWith("."))
                     {
                     	to=to.Substring(1);

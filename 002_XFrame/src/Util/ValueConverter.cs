@@ -829,6 +829,7 @@ namespace XFrame.Util
             textArgument.Append("000800");
             byte[] bytes = Encoding.Unicode.GetBytes(data);
             textArgument.Append(bytes.Length.ToString("X2"));
+            int headerLength = textArgument.Length;
             for (int i = 0; i < bytes.Length; i += 2)
             {
                 // Encoding.Unicode is little-endian, so each byte pair is written high byte first:
@@ -836,7 +837,7 @@ namespace XFrame.Util
                 textArgument.Append(bytes[i + 1].ToString("X2"));
                 textArgument.Append(bytes[i].ToString("X2"));
             }
-            textArgument = textArgument.Remove(0, 6 + bytes.Length.ToString("X2").Length);
+            textArgument = textArgument.Remove(0, headerLength);
             return textArgument.ToString();
         }
 
