@@ -395,13 +395,14 @@ namespace XFrame.DB
         public DataSet ExecuteDataSet(string sql, IDbDataParameter[] parameters, int commTime = 0) {
             DataSet dataSet = new DataSet();
             try{
-                IDbCommand SelectCommand = CreateDbCommand(sql, parameters);
-                if (commTime > 0){
-                    SelectCommand.CommandTimeout = commTime;
+                using (IDbCommand SelectCommand = CreateDbCommand(sql, parameters)){
+                    if (commTime > 0){
+                        SelectCommand.CommandTimeout = commTime;
+                    }
+                    IDbDataAdapter adapter = Factory.CreateDataAdapter();
+                    adapter.SelectCommand = SelectCommand;
+                    adapter.Fill(dataSet);
                 }
-                IDbDataAdapter adapter = Factory.CreateDataAdapter();
-                adapter.SelectCommand = SelectCommand;
-                adapter.Fill(dataSet);
             }
             catch (ThreadAbortException abortE) {
                 Logger.Debug("DBHelper.ExecuteDataSet", abortE.Message, abortE);
@@ -453,8 +454,8 @@ namespace XFrame.DB
         public object ExecuteScalar(string sql, IDbDataParameter[] parameters) {
             object obj = null;
             try{
-                IDbCommand cmd = CreateDbCommand(sql, parameters);
-                obj = cmd.ExecuteScalar();
+                using (IDbCommand cmd = CreateDbCommand(sql, parameters))
+                    obj = cmd.ExecuteScalar();
             }
             catch (ThreadAbortException abortE) {
                 Logger.Debug("DBHelper.ExecuteScalar", abortE.Message, abortE);
@@ -577,11 +578,12 @@ namespace XFrame.DB
         public DataSet ExecuteDataSetByPRC(string prc, IDbDataParameter[] parameters) {
             DataSet dataSet = new DataSet();
             try{
-                IDbCommand cmd = CreateDbCommand(prc, parameters);
-                cmd.CommandType = CommandType.StoredProcedure;
-                IDbDataAdapter adapter = Factory.CreateDataAdapter();
-                adapter.SelectCommand = cmd;
-                adapter.Fill(dataSet);
+                using (IDbCommand cmd = CreateDbCommand(prc, parameters)){
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    IDbDataAdapter adapter = Factory.CreateDataAdapter();
+                    adapter.SelectCommand = cmd;
+                    adapter.Fill(dataSet);
+                }
             }
             catch (ThreadAbortException abortE) {
                 Logger.Debug("DBHelper.ExecuteDataSetByPRC", abortE.Message, abortE);
@@ -606,9 +608,10 @@ namespace XFrame.DB
         public object ExecuteScalarByPRC(string prc, IDbDataParameter[] parameters) {
             object obj = null;
             try{
-                IDbCommand cmd = CreateDbCommand(prc, parameters);
-                cmd.CommandType = CommandType.StoredProcedure;
-                obj = cmd.ExecuteScalar();
+                using (IDbCommand cmd = CreateDbCommand(prc, parameters)){
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    obj = cmd.ExecuteScalar();
+                }
             }
             catch (ThreadAbortException abortE) {
                 Logger.Debug("DBHelper.ExecuteScalarByPRC", abortE.Message, abortE);

@@ -318,16 +318,16 @@ namespace XFrame.Util
             {
                 byte[] inData = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
                 //创建一个DES加密服务提供者
-                DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
+                using (DESCryptoServiceProvider descsp = new DESCryptoServiceProvider())
+                {
+                    byte[] srcByte = Encoding.UTF8.GetBytes(srcText);
+                    MemoryStream MStream = new MemoryStream();
+                    CryptoStream CStream = new CryptoStream(MStream, descsp.CreateEncryptor(inData, key), CryptoStreamMode.Write);
+                    CStream.Write(srcByte, 0, srcByte.Length);
 
-                byte[] srcByte = Encoding.UTF8.GetBytes(srcText);
-                MemoryStream MStream = new MemoryStream();
-                CryptoStream CStream = new CryptoStream(MStream, descsp.CreateEncryptor(inData, key), CryptoStreamMode.Write);
-                CStream.Write(srcByte, 0, srcByte.Length);
-
-                CStream.FlushFinalBlock();
-                encryptText = Convert.ToBase64String(MStream.ToArray()); //加密后的byte数组
-                descsp.Dispose();
+                    CStream.FlushFinalBlock();
+                    encryptText = Convert.ToBase64String(MStream.ToArray()); //加密后的byte数组
+                }
             }
             catch
             {
@@ -363,18 +363,18 @@ namespace XFrame.Util
             {
                 byte[] enKey = Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
                 //创建一个DES加密服务提供者
-                DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
+                using (DESCryptoServiceProvider descsp = new DESCryptoServiceProvider())
+                {
+                    byte[] enText = Convert.FromBase64String(encryptText);
 
-                byte[] enText = Convert.FromBase64String(encryptText);
+                    MemoryStream mStream = new MemoryStream(); //实例化内存流
+                    CryptoStream cStream = new CryptoStream(mStream, descsp.CreateDecryptor(enKey, key), CryptoStreamMode.Write);
+                    cStream.Write(enText, 0, enText.Length);
+                    cStream.FlushFinalBlock();
+                    UTF8Encoding utf8Encod = new UTF8Encoding();
 
-                MemoryStream mStream = new MemoryStream(); //实例化内存流
-                CryptoStream cStream = new CryptoStream(mStream, descsp.CreateDecryptor(enKey, key), CryptoStreamMode.Write);
-                cStream.Write(enText, 0, enText.Length);
-                cStream.FlushFinalBlock();
-                UTF8Encoding utf8Encod = new UTF8Encoding();
-
-                decryptText = utf8Encod.GetString(mStream.ToArray());
-                descsp.Dispose();
+                    decryptText = utf8Encod.GetString(mStream.ToArray());
+                }
             }
             catch
             {
