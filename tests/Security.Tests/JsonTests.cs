@@ -50,6 +50,9 @@ namespace Security.Tests
             [Json(PropertyName = "amount", ConvertHandler = "ToText")]
             public decimal Amount { get; set; }
 
+            [Json(ConvertHandler = "ToText")]
+            public decimal Tax { get; set; }
+
             private string ToText(decimal amount)
             {
                 return amount.ToString("0.00") + " CNY";
@@ -102,7 +105,7 @@ namespace Security.Tests
         [Fact]
         public void ConvertHandlerResultIsWritten()
         {
-            Assert.Equal("{\"amount\":\"3.50 CNY\"}", JsonUtil.ObjectToJson(new Price {Amount = 3.5m}));
+            Assert.Equal("{\"amount\":\"3.50 CNY\",\"Tax\":\"0.00 CNY\"}", JsonUtil.ObjectToJson(new Price {Amount = 3.5m}));
         }
 
         [Fact]

@@ -133,10 +133,10 @@ namespace Security.Tests
             Assert.True(Directory.Exists(EnvironmentUtil.FolderPath4App));
             Assert.Equal(FileUtil.AppendDirectorySeparator(Path.GetDirectoryName(typeof(UtilTests).Assembly.Location)),
                          EnvironmentUtil.FolderPath4Caller);
-            Assert.StartsWith(EnvironmentUtil.FolderPath4App, EnvironmentUtil.FolderPath4Plugin);
+            Assert.Equal(EnvironmentUtil.FolderPath4App + "plugins" + Path.DirectorySeparatorChar, EnvironmentUtil.FolderPath4Plugin);
             Assert.NotEmpty(EnvironmentUtil.ProcessName);
             Assert.Equal("hello world\n", EnvironmentUtil.RunCmdAndGet("echo hello world"));
-            var run = System.Threading.Tasks.Task.Run(() => EnvironmentUtil.RunCmdAndGet("head -c 200000 /dev/zero >&2; echo done"));
+            var run = System.Threading.Tasks.Task.Run(() => EnvironmentUtil.RunCmdAndGet("cat; head -c 200000 /dev/zero >&2; echo done"));
             Assert.Same(run, await System.Threading.Tasks.Task.WhenAny(run, System.Threading.Tasks.Task.Delay(30000)));
             Assert.Equal("done\n", await run);
         }

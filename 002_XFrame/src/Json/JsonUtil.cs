@@ -215,7 +215,7 @@ namespace XFrame.Json
                         if (attributes.Length > 0)
                         {
                             var attribute = (JsonAttribute)attributes[0];
-                            propertyName = attribute.PropertyName;
+                            propertyName = attribute.PropertyName ?? propertyName;
                             if (!string.IsNullOrEmpty(attribute.ConvertHandler))
                             {
                                 convertMethod = type.GetMethod(attribute.ConvertHandler, BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.NonPublic);
@@ -251,7 +251,7 @@ namespace XFrame.Json
                     if (attributes.Length > 0)
                     {
                         var attribute = (JsonAttribute)attributes[0];
-                        propertyName = attribute.PropertyName;
+                        propertyName = attribute.PropertyName ?? propertyName;
                         if (!string.IsNullOrEmpty(attribute.ConvertHandler))
                         {
                             convertMethod = type.GetMethod(attribute.ConvertHandler);

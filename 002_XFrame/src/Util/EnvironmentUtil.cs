@@ -74,7 +74,7 @@ namespace XFrame.Util
             {
                 if (_v.IsEmpty(_folderPath4Plugin))
                 {
-                    _folderPath4Plugin = FolderPath4App + "plugins\\";
+                    _folderPath4Plugin = FolderPath4App + "plugins" + Path.DirectorySeparatorChar;
                 }
                 return _folderPath4Plugin;
             }
@@ -202,7 +202,9 @@ namespace XFrame.Util
             p.StartInfo.Arguments = "/c " + instruct;
 
             p.Start();
-            // Standard error is read in the background, so a full pipe never stops the command.
+            // Nothing is written to standard input, so it is closed; standard error is read in the
+            // background, so a full pipe never stops the command.
+            p.StandardInput.Close();
             p.BeginErrorReadLine();
 
             var res = p.StandardOutput.ReadToEnd();
