@@ -57,6 +57,8 @@ namespace Security.Tests
             Assert.Equal(5, settings.Limit);
             Assert.Equal(DayOfWeek.Friday, settings.Day);
             Assert.Equal(0, settings.Count);
+            ClassUtil.SetValues(settings, ClassUtil.GetValues4String(new Settings()));
+            Assert.Null(settings.Limit);
             ClassUtil.SetPropertyValue(target, "Name", "b");
             Assert.Equal("b", ClassUtil.GetPropertyValue(target, "Name"));
             Assert.Null(ClassUtil.GetPropertyValue(target, "Missing"));

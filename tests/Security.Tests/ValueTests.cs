@@ -72,6 +72,7 @@ namespace Security.Tests
             Assert.Equal(12, ValueConverter.ToInt("12.7"));
             Assert.Equal(-13, ValueConverter.ToInt(-12.5));
             Assert.Equal(0, ValueConverter.ToInt("abc"));
+            Assert.Equal(0, ValueConverter.ToInt("3000000000"));
             Assert.Equal(0m, ValueConverter.ToDecimal("abc"));
             Assert.Equal(0L, ValueConverter.ToLong("12.5"));
             Assert.Equal(new DateTime(2020, 1, 2), ValueConverter.ToDate("2020-01-02"));

@@ -685,10 +685,11 @@ namespace XFrame.Util
                         if (values.ContainsKey(property.Name))
                         {
                             // A nullable property takes its underlying type, an enum is parsed from its
-                            // name or number, and null leaves a value type at its default.
+                            // name or number, and null, or the empty text that GetValues4String gives
+                            // for it, leaves a value type at its default.
                             object _raw_value = values[property.Name];
                             Type _temp_type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                            object _temp_value = _raw_value == null ? null
+                            object _temp_value = _raw_value == null || (_temp_type != typeof(string) && "".Equals(_raw_value)) ? null
                                 : _temp_type.IsEnum ? Enum.Parse(_temp_type, _raw_value.ToString())
                                 : Convert.ChangeType(_raw_value, _temp_type);
 
@@ -1295,7 +1296,7 @@ namespace XFrame.Util
 
                     foreach (PropertyInfo info in source.GetType().GetProperties())
                     {
-                        if (info.CanRead && info.CanWrite)
+                        if (info.CanRead && info.CanWrite && info.GetIndexParameters().Length == 0)
                         {
                             info.SetValue(target, info.GetValue(source, null), null);
                         }
@@ -1307,7 +1308,7 @@ namespace XFrame.Util
 
                     foreach (PropertyInfo info in target.GetType().GetProperties())
                     {
-                        if (info.CanWrite)
+                        if (info.CanWrite && info.GetIndexParameters().Length == 0)
                         {
                             if (sources.ContainsKey(info.Name))
                             {

@@ -578,7 +578,8 @@ namespace XFrame.Util
 
         public static int ToInt(double data)
         {
-            return (int)Math.Floor(data);
+            // Like the decimal form, a floored value outside the int range throws OverflowException.
+            return checked((int)Math.Floor(data));
         }
 
         public static int ToInt(decimal data)
