@@ -92,6 +92,10 @@ namespace Security.Tests
             Assert.True(_db.TransactionCommit());
 
             Assert.Equal("committed", Db.Create().ExecuteString("SELECT string_agg(name, ',') FROM d2_item"));
+            _db.Execute("CREATE TEMP TABLE d2_unique (id INT UNIQUE DEFERRABLE INITIALLY DEFERRED)");
+            Assert.True(_db.TransactionStart());
+            _db.Execute("INSERT INTO d2_unique VALUES (1), (1)");
+            Assert.False(_db.Close());
         }
 
         [Fact]

@@ -252,8 +252,9 @@ namespace XFrame.DB
         public bool Close() {
             try{
                 if (Connection.State != ConnectionState.Closed){
-                    TransactionCommit();
+                    bool committed = TransactionCommit();
                     Connection.Close();
+                    return committed;
                 }
                 return true;
             }
