@@ -74,7 +74,7 @@ namespace XFrame.Util
             {
                 if (_v.IsEmpty(_folderPath4Plugin))
                 {
-                    _folderPath4Plugin = FolderPath4App + "plugins" + Path.DirectorySeparatorChar;
+                    _folderPath4Plugin = FileUtil.AppendDirectorySeparator(FolderPath4App + "plugins");
                 }
                 return _folderPath4Plugin;
             }
