@@ -20,8 +20,14 @@ namespace Security.Tests
             public string Name { get; set; }
         }
 
+        public struct Size
+        {
+            public int Width;
+        }
+
         public class Order
         {
+            public const int MaxCodes = 2;
             public int Id { get; set; }
             public decimal Amount { get; set; }
             public double Rate;
@@ -35,6 +41,8 @@ namespace Security.Tests
             public Status? Next { get; set; }
             public DateTime Created { get; set; }
             public Guid Key { get; set; }
+            public TimeSpan Wait { get; set; }
+            public Size? Box { get; set; }
 
             [Json(PropertyName = "remark")]
             public string Note { get; set; }
@@ -75,6 +83,8 @@ namespace Security.Tests
                        Status = Status.Closed,
                        Created = new DateTime(2020, 1, 2, 3, 4, 5),
                        Key = Guid.NewGuid(),
+                       Wait = TimeSpan.FromMinutes(5),
+                       Box = new Size {Width = 3},
                        Note = "renamed"
                    };
         }
@@ -100,6 +110,8 @@ namespace Security.Tests
             Assert.Equal(order.Title, back.Title);
             Assert.Equal(order.Key, back.Key);
             Assert.Equal(order.Created, back.Created);
+            Assert.Equal(order.Wait, back.Wait);
+            Assert.Equal(3, back.Box.Value.Width);
         }
 
         [Fact]

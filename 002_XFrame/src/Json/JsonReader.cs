@@ -77,6 +77,7 @@ namespace XFrame.Json
 
         private object ReadObject(Type type)
         {
+            type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(object))
             {
                 JsonUtil.SetArrayMetadata(type);
@@ -224,6 +225,10 @@ namespace XFrame.Json
                 if (type == typeof(Guid))
                 {
                     return new Guid(text);
+                }
+                if (type == typeof(TimeSpan))
+                {
+                    return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
                 }
                 if (type.IsEnum)
                 {

@@ -180,7 +180,7 @@ namespace XFrame.Json
 
             objectMetadata.Properties = new Dictionary<string, PropertyMetadata>();
 
-            foreach (var info in type.GetProperties())
+            foreach (var info in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (typeof(Delegate).IsAssignableFrom(info.PropertyType))
                 {
@@ -235,7 +235,7 @@ namespace XFrame.Json
                 }
             }
 
-            foreach (var info in type.GetFields())
+            foreach (var info in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (typeof(Delegate).IsAssignableFrom(info.FieldType))
                 {

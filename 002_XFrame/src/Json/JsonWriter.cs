@@ -45,7 +45,7 @@ namespace XFrame.Json
             {
                 _builder.Append("null");
             }
-            else if (data is string || data is char || data is Guid)
+            else if (data is string || data is char || data is Guid || data is TimeSpan)
             {
                 WriteString(data.ToString());
             }
