@@ -30,6 +30,7 @@ namespace Security.Tests
             public int? Limit { get; set; }
             public DayOfWeek Day { get; set; }
             public int Count { get; set; }
+            public IList<string> Tags { get; set; }
         }
 
         [Fact]
@@ -59,6 +60,8 @@ namespace Security.Tests
             Assert.Equal(0, settings.Count);
             ClassUtil.SetValues(settings, ClassUtil.GetValues4String(new Settings()));
             Assert.Null(settings.Limit);
+            ClassUtil.SetValues(settings, ClassUtil.GetValues(new Settings {Tags = new List<string> {"a"}}));
+            Assert.Equal(new[] {"a"}, settings.Tags);
             ClassUtil.SetPropertyValue(target, "Name", "b");
             Assert.Equal("b", ClassUtil.GetPropertyValue(target, "Name"));
             Assert.Null(ClassUtil.GetPropertyValue(target, "Missing"));

@@ -74,8 +74,10 @@ namespace Security.Tests
             Assert.Equal(0, ValueConverter.ToInt("abc"));
             Assert.Equal(0, ValueConverter.ToInt("3000000000"));
             Assert.Equal(0m, ValueConverter.ToDecimal("abc"));
+            Assert.Equal(0.00001m, ValueConverter.ToDecimal((object)0.00001));
             Assert.Equal(0L, ValueConverter.ToLong("12.5"));
             Assert.Equal(new DateTime(2020, 1, 2), ValueConverter.ToDate("2020-01-02"));
+            Assert.Equal(new DateTime(2020, 1, 2), ValueConverter.ToDate("02/01/2020", "dd/MM/yyyy"));
             Assert.Equal(DateTime.MinValue, ValueConverter.ToDate("not a date"));
             Assert.True(ValueConverter.ToBoolean("TRUE") && ValueConverter.ToBoolean((sbyte)1) && !ValueConverter.ToBoolean(1));
             Assert.Equal(string.Empty, ValueConverter.FormatDate(DateTime.MinValue));

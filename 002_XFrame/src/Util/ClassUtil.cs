@@ -684,12 +684,13 @@ namespace XFrame.Util
                     {
                         if (values.ContainsKey(property.Name))
                         {
-                            // A nullable property takes its underlying type, an enum is parsed from its
-                            // name or number, and null, or the empty text that GetValues4String gives
-                            // for it, leaves a value type at its default.
+                            // A nullable property takes its underlying type, a value of that type is set
+                            // as it is, an enum is parsed from its name or number, and null, or the empty
+                            // text that GetValues4String gives for it, leaves a value type at its default.
                             object _raw_value = values[property.Name];
                             Type _temp_type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
                             object _temp_value = _raw_value == null || (_temp_type != typeof(string) && "".Equals(_raw_value)) ? null
+                                : _temp_type.IsInstanceOfType(_raw_value) ? _raw_value
                                 : _temp_type.IsEnum ? Enum.Parse(_temp_type, _raw_value.ToString())
                                 : Convert.ChangeType(_raw_value, _temp_type);
 

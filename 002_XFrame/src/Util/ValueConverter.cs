@@ -435,9 +435,10 @@ namespace XFrame.Util
             }
 
             decimal result;
-            // Parsing uses the current culture. On failure TryParse sets result to zero, so text
-            // that is not a number gives 0.
-            decimal.TryParse(data, out result);
+            // Parsing uses the current culture and takes an exponent, as the text of a small or
+            // large double has one. On failure TryParse sets result to zero, so text that is not a
+            // number gives 0.
+            decimal.TryParse(data, NumberStyles.Number | NumberStyles.AllowExponent, NumberFormatInfo.CurrentInfo, out result);
             return result;
         }
 
@@ -507,12 +508,13 @@ namespace XFrame.Util
                 return DateTime.MinValue;
             }
 
-            // The format is put in a DateTimeFormatInfo and passed as the format provider to a
-            // general TryParse, not an exact parse. Text that cannot be parsed gives
+            // Text in the given format is read by it; other text, such as a date with a time for
+            // "yyyy-MM-dd", goes to a general TryParse. Text that cannot be parsed gives
             // DateTime.MinValue.
             var info = new DateTimeFormatInfo { FullDateTimePattern = format };
             DateTime result;
-            DateTime.TryParse(data, info, DateTimeStyles.None, out result);
+            if (!DateTime.TryParseExact(data, format, info, DateTimeStyles.None, out result))
+                DateTime.TryParse(data, info, DateTimeStyles.None, out result);
             return result;
         }
 
