@@ -83,6 +83,8 @@ namespace Security.Tests
             Assert.Equal(text, Encoding.UTF8.GetString(engine.ProcessBlock(c1c2c3, 0, c1c2c3.Length)));
 
             Assert.Null(SM2Utils.Encrypt(publicKey, ""));
+            var empty = System.Threading.Tasks.Task.Run(() => SM2Utils.EncryptV2(publicKey, ""));
+            Assert.True(empty.Wait(10000) && empty.Result == null);
         }
 
         [Fact]

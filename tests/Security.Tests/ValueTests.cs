@@ -183,6 +183,8 @@ namespace Security.Tests
             Assert.NotEqual("保密 text", secret);
             Assert.Equal("保密 text", Coder.Decrypt(secret));
             Assert.Equal(string.Empty, Coder.Decrypt("abc"));
+            foreach (var text in new[] {"The quick brown fox jumps over the lazy dog and runs far away", "Name: Alice\r\nCity: Rome\r\nZip: 1037"})
+                Assert.Equal(text, Coder.DecryptByShift(Coder.EncryptByShift(text)));
 
             Assert.Equal("保密 text", Coder.DesDecrypt(Coder.DesEncrypt("保密 text")));
             Assert.Equal("x", Coder.DesDecrypt(Coder.DesEncrypt("x", "12345678"), "12345678"));

@@ -45,6 +45,8 @@ namespace XFrame.Security
                 encoding = Encoding.UTF8;
             }
             byte[] src = encoding.GetBytes(sourceData);
+            // Empty text returns null, as in Encrypt: the engine does not end on zero bytes.
+            if (src.Length == 0) return null;
             byte[] enc = encrypt.ProcessBlock(src, 0, src.Length);
             // C1 is an uncompressed point. With a 256-bit field, (256 + 7) / 8 = 32 bytes per
             // coordinate, doubled to 64, plus one prefix byte gives 65.

@@ -234,7 +234,11 @@ namespace XFrame.Util
             if (ValueChecker.IsEmpty(data))
                 return string.Empty;
 
-            var tag = data.Trim().Replace("\r\n",string.Empty);
+            // Only the line breaks that EncryptByShift puts after every 50 characters are removed,
+            // and the end is trimmed only when the length shows that whitespace was added to it:
+            // the text's own spaces and line breaks can stand there too.
+            var tag = Regex.Replace(data.TrimStart(), "(.{50})\r\n", "$1", RegexOptions.Singleline);
+            if (tag.Length % 4 > 0) tag = tag.TrimEnd();
 
             if (tag.Length % 4 > 0 ||
                 tag.Length != Encoding.UTF8.GetByteCount(tag))
