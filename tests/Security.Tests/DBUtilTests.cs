@@ -118,6 +118,8 @@ namespace Security.Tests
                                       "value=\"Security.Tests,Security.Tests.DBUtilTests+PostgresProvider\" /></appSettings></configuration>");
             var setup = new AppDomainSetup {ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config};
             Isolated.Run(() => Assert.Equal(":", DBUtil.ParametePrefixChar), setup);
+            File.WriteAllText(config, "<configuration />");
+            Isolated.Run(() => Assert.Equal("@", DBUtil.ParametePrefixChar), setup);
             File.Delete(config);
         }
 

@@ -51,6 +51,11 @@ namespace Security.Tests
             {
                 get { return Title + "!"; }
             }
+
+            public string Secret
+            {
+                set { Title = value; }
+            }
         }
 
         public class Price

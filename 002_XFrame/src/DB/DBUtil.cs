@@ -44,7 +44,8 @@ namespace XFrame.DB
                       // The setting has the form "AssemblyFile,TypeName":
                       // "Db.Ext,Db.Ext.MyProvider" loads Db.Ext.dll and creates Db.Ext.MyProvider,
                       // and any middle entries are ignored. Without a comma the assembly path
-                      // stays empty and loading fails. A missing setting throws at IndexOf.
+                      // stays empty and loading fails. Without the setting there is no provider.
+                      if (providerString == null) return null;
                       if (providerString.IndexOf(",",System.StringComparison.OrdinalIgnoreCase) > 0)
                       {
                           var providers = providerString.Split(new string[]{","},System.StringSplitOptions.RemoveEmptyEntries);

@@ -115,6 +115,7 @@ namespace XFrame.Json
             foreach (var property in JsonUtil.Metadata[type].Properties)
             {
                 var metadata = property.Value;
+                if (!metadata.IsField && !((PropertyInfo)metadata.Info).CanRead) continue;
                 var value = metadata.IsField
                                 ? ((FieldInfo)metadata.Info).GetValue(data)
                                 : ((PropertyInfo)metadata.Info).GetValue(data, null);
