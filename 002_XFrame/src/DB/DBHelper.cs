@@ -190,6 +190,7 @@ namespace XFrame.DB
             catch (Exception ex) {
                 LoggingException(ex);
                 Logger.Debug("DBHelper.CreateDbCommand", sql, ex);
+                throw;
             }
             return iDbCommand;
         }

@@ -76,7 +76,8 @@ namespace XFrame.Security
             string keyString = rsa.ToXmlString(false);
 
             RSACryptoServiceProvider providerPub = TeltevanRsaCryptProvider.GetInstanceForVerifySign(keyString);
-            return providerPub.VerifyData(System.Text.Encoding.UTF8.GetBytes(contentForSign), new MD5CryptoServiceProvider(), Convert.FromBase64String(signedData));
+            lock (providerPub)
+                return providerPub.VerifyData(System.Text.Encoding.UTF8.GetBytes(contentForSign), new MD5CryptoServiceProvider(), Convert.FromBase64String(signedData));
         }
 
         /// <summary>
