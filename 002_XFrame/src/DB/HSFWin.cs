@@ -6,13 +6,13 @@ namespace XFrame.DB
 	{
 		public DBHelper GetDBConnection()
 		{
-			var connection = Thread.GetData(Thread.GetNamedDataSlot("CURRENT_DB_CONNECTION"));
+			var connection = Thread.GetData(Thread.GetNamedDataSlot(DBHelper.CONNECTION_LASTING_KEY));
 			return connection as DBHelper;
 		}
 
 		public void SetDBConnection(DBHelper connection)
 		{
-			Thread.SetData(Thread.GetNamedDataSlot("CURRENT_DB_CONNECTION"), connection);
+			Thread.SetData(Thread.GetNamedDataSlot(DBHelper.CONNECTION_LASTING_KEY), connection);
 		}
 
 		public void ClearSession()
