@@ -13,8 +13,8 @@ namespace CefGlue.Launcher
         {
             try
             {
-                Process[] processArry = Process.GetProcessesByName("qpyun");
-                foreach (Process process in processArry)
+                Process[] processes = Process.GetProcessesByName("qpyun");
+                foreach (Process process in processes)
                 {
                     if (process.ProcessName.Equals("qpyun"))
                     {
@@ -24,14 +24,14 @@ namespace CefGlue.Launcher
                     }
                 }
 
-                string Plugin = Path.Combine(Application.StartupPath, "PepperFlash", "pepflashplayer.dll");
+                string plugin = Path.Combine(Application.StartupPath, "PepperFlash", "pepflashplayer.dll");
                 string[] newArgs = new string[args.Length + 2];
                 for (int i = 0; i < args.Length; i++)
                 {
                     newArgs[i] = args[i].Contains(" ") ? '"' + args[i] + '"' : args[i];
                 }
                 newArgs[args.Length] = "--ppapi-out-of-process";
-                newArgs[args.Length + 1] = "--register-pepper-plugins=" + '"' + Plugin + ";application/x-shockwave-flash" + '"';
+                newArgs[args.Length + 1] = "--register-pepper-plugins=" + '"' + plugin + ";application/x-shockwave-flash" + '"';
                 var arguments = newArgs.Aggregate(string.Empty, (current, newArg) => current + newArg + " ");
                 var startInfo = new ProcessStartInfo { FileName = System.IO.Path.Combine(Application.StartupPath, "Xilium.CefGlue.Demo.WinForms.exe"), Arguments = arguments };
                 Process.Start(startInfo);
