@@ -397,12 +397,12 @@ namespace XFrame.DB
         public DataSet ExecuteDataSet(string sql, IDbDataParameter[] parameters, int commTime = 0) {
             DataSet dataSet = new DataSet();
             try{
-                using (IDbCommand SelectCommand = CreateDbCommand(sql, parameters)){
+                using (IDbCommand selectCommand = CreateDbCommand(sql, parameters)){
                     if (commTime > 0){
-                        SelectCommand.CommandTimeout = commTime;
+                        selectCommand.CommandTimeout = commTime;
                     }
                     IDbDataAdapter adapter = Factory.CreateDataAdapter();
-                    adapter.SelectCommand = SelectCommand;
+                    adapter.SelectCommand = selectCommand;
                     adapter.Fill(dataSet);
                 }
             }

@@ -81,7 +81,7 @@ namespace XFrame.Json
             if (type == typeof(object))
             {
                 JsonUtil.SetArrayMetadata(type);
-                type = JsonUtil.Metadata2[type].ElementType;
+                type = JsonUtil.ArrayMetadata[type].ElementType;
             }
             JsonUtil.SetObjectMetadata(type);
             var metadata = JsonUtil.Metadata[type];
@@ -142,7 +142,7 @@ namespace XFrame.Json
         private object ReadArray(Type type)
         {
             JsonUtil.SetArrayMetadata(type);
-            var metadata = JsonUtil.Metadata2[type];
+            var metadata = JsonUtil.ArrayMetadata[type];
             if (!metadata.IsArray && !metadata.IsList && !metadata.IsObject)
             {
                 throw Error("cannot read an array into " + type.FullName);

@@ -17,7 +17,7 @@ namespace XFrame.Json
         #region Internal
 
         internal static IDictionary<Type, ObjectMetadata> Metadata { get { return _objectMetadata; } }
-        internal static IDictionary<Type, ArrayMetadata> Metadata2 { get { return _arrayMetadata; } }
+        internal static IDictionary<Type, ArrayMetadata> ArrayMetadata { get { return _arrayMetadata; } }
 
         #endregion
 

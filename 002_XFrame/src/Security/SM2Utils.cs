@@ -37,8 +37,8 @@ namespace XFrame.Security
             var publicKeyBytes = Hex.Decode(publicKey);
             var ecPoint = gmParam.Curve.DecodePoint(publicKeyBytes);
             var ecPublicKeyParam = new ECPublicKeyParameters(ecPoint, ecDomainParameters);
-            var encrypt = new SM2Engine();
-            encrypt.Init(true, new ParametersWithRandom(ecPublicKeyParam));
+            var engine = new SM2Engine();
+            engine.Init(true, new ParametersWithRandom(ecPublicKeyParam));
             // A missing encoding defaults to UTF-8.
             if (ValueChecker.IsNull(encoding))
             {
@@ -47,7 +47,7 @@ namespace XFrame.Security
             byte[] src = encoding.GetBytes(sourceData);
             // Empty text returns null, as in Encrypt: the engine does not end on zero bytes.
             if (src.Length == 0) return null;
-            byte[] enc = encrypt.ProcessBlock(src, 0, src.Length);
+            byte[] enc = engine.ProcessBlock(src, 0, src.Length);
             // C1 is an uncompressed point. With a 256-bit field, (256 + 7) / 8 = 32 bytes per
             // coordinate, doubled to 64, plus one prefix byte gives 65.
             var c1Length = ((gmParam.Curve.FieldSize + 7) / 8 << 1) + 1;

@@ -527,9 +527,9 @@ namespace XFrame.Util
         /// <returns></returns>
         public static Type FindParentClass(Type source,Type parent)
         {
-            Type[] infaces = source.GetInterfaces();
+            Type[] interfaces = source.GetInterfaces();
 
-            foreach (Type type in infaces)
+            foreach (Type type in interfaces)
             {
                 if (type.GUID == parent.GUID && type.FullName == parent.FullName)
                 {
@@ -687,14 +687,14 @@ namespace XFrame.Util
                             // A nullable property takes its underlying type, a value of that type is set
                             // as it is, an enum is parsed from its name or number, and null, or the empty
                             // text that GetValues4String gives for it, leaves a value type at its default.
-                            object _raw_value = values[property.Name];
-                            Type _temp_type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                            object _temp_value = _raw_value == null || (_temp_type != typeof(string) && "".Equals(_raw_value)) ? null
-                                : _temp_type.IsInstanceOfType(_raw_value) ? _raw_value
-                                : _temp_type.IsEnum ? Enum.Parse(_temp_type, _raw_value.ToString())
-                                : Convert.ChangeType(_raw_value, _temp_type);
+                            object rawValue = values[property.Name];
+                            Type targetType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                            object value = rawValue == null || (targetType != typeof(string) && "".Equals(rawValue)) ? null
+                                : targetType.IsInstanceOfType(rawValue) ? rawValue
+                                : targetType.IsEnum ? Enum.Parse(targetType, rawValue.ToString())
+                                : Convert.ChangeType(rawValue, targetType);
 
-                            property.SetValue(data, _temp_value, null);
+                            property.SetValue(data, value, null);
                         }
                     }
                 }
@@ -1403,8 +1403,8 @@ namespace XFrame.Util
 
                     for (int i = 0; i < asms.Length; i++)
                     {
-                        List<Type> ttt = FindTypes(asms[i]);
-                        foreach (Type t in ttt)
+                        List<Type> types = FindTypes(asms[i]);
+                        foreach (Type t in types)
                         {
                             if (_c.Type2String(t) == strType)
                             {

@@ -317,16 +317,16 @@ namespace XFrame.Util
             if (encryptKey.Length < 8)
                 return string.Empty;
             string encryptText;
-            byte[] key = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+            byte[] iv = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
             try
             {
-                byte[] inData = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+                byte[] key = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
                 //创建一个DES加密服务提供者
                 using (DESCryptoServiceProvider descsp = new DESCryptoServiceProvider())
                 {
                     byte[] srcByte = Encoding.UTF8.GetBytes(srcText);
                     MemoryStream MStream = new MemoryStream();
-                    CryptoStream CStream = new CryptoStream(MStream, descsp.CreateEncryptor(inData, key), CryptoStreamMode.Write);
+                    CryptoStream CStream = new CryptoStream(MStream, descsp.CreateEncryptor(key, iv), CryptoStreamMode.Write);
                     CStream.Write(srcByte, 0, srcByte.Length);
 
                     CStream.FlushFinalBlock();
@@ -360,19 +360,19 @@ namespace XFrame.Util
         {
             if (decryptKey.Length < 8)
                 return string.Empty;
-            byte[] key = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+            byte[] iv = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
             string decryptText;
 
             try
             {
-                byte[] enKey = Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
+                byte[] key = Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
                 //创建一个DES加密服务提供者
                 using (DESCryptoServiceProvider descsp = new DESCryptoServiceProvider())
                 {
                     byte[] enText = Convert.FromBase64String(encryptText);
 
                     MemoryStream mStream = new MemoryStream(); //实例化内存流
-                    CryptoStream cStream = new CryptoStream(mStream, descsp.CreateDecryptor(enKey, key), CryptoStreamMode.Write);
+                    CryptoStream cStream = new CryptoStream(mStream, descsp.CreateDecryptor(key, iv), CryptoStreamMode.Write);
                     cStream.Write(enText, 0, enText.Length);
                     cStream.FlushFinalBlock();
                     UTF8Encoding utf8Encod = new UTF8Encoding();
@@ -538,33 +538,33 @@ namespace XFrame.Util
                 hashAlgorithm = string.Empty;
 
             // Determine the hash size in bits.
-            int hashStrLength;
+            int hashSizeInBits;
             switch (hashAlgorithm.ToUpper())
             {
                 case "SHA1":
-                    hashStrLength = 160;
+                    hashSizeInBits = 160;
                     break;
 
                 case "SHA256":
-                    hashStrLength = 256;
+                    hashSizeInBits = 256;
                     break;
 
                 case "SHA384":
-                    hashStrLength = 384;
+                    hashSizeInBits = 384;
                     break;
 
                 case "SHA512":
-                    hashStrLength = 512;
+                    hashSizeInBits = 512;
                     break;
 
                 default:
 
-                    hashStrLength = 128;
+                    hashSizeInBits = 128;
                     break;
             }
 
             // Find out the size of the hash value in bytes.
-            var hashSizeInBytes = hashStrLength / 8;
+            var hashSizeInBytes = hashSizeInBits / 8;
 
             // Make sure that the specified hash value is long enough.
             if (hashWithSaltBytes.Length < hashSizeInBytes)

@@ -57,20 +57,20 @@ namespace XFrame.Util
                 {
                     // The static field value is unboxed straight to int, so this only works for
                     // enums whose underlying type is int.
-                    string strText = ((int)enumType.InvokeMember(field.Name, System.Reflection.BindingFlags.GetField, null, null, null)).ToString();
+                    string value = ((int)enumType.InvokeMember(field.Name, System.Reflection.BindingFlags.GetField, null, null, null)).ToString();
                     object[] arr = field.GetCustomAttributes(typeDescription, true);
 
-                    string strValue;
+                    string name;
                     if (arr.Length > 0)
                     {
-                        var aa = (DescriptionAttribute)arr[0];
-                        strValue = aa.Description;
+                        var attribute = (DescriptionAttribute)arr[0];
+                        name = attribute.Description;
                     }
                     else
                     {
-                        strValue = field.Name;
+                        name = field.Name;
                     }
-                    nameValueCollection.Add(strValue, strText);
+                    nameValueCollection.Add(name, value);
                 }
             }
             return nameValueCollection;

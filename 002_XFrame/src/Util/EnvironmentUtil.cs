@@ -97,7 +97,7 @@ namespace XFrame.Util
                 if (string.IsNullOrEmpty(_internalIp))
                 {
                     var defaultIp = string.Empty;
-                    var al = new System.Collections.Generic.List<string>();
+                    var ips = new System.Collections.Generic.List<string>();
                     var iphostentry = Dns.GetHostEntry(Dns.GetHostName());
                     foreach (var ipa in iphostentry.AddressList)
                     {
@@ -106,7 +106,7 @@ namespace XFrame.Util
                             string ip = ipa.ToString();
                             if (Define.REGEX_IP_LAN_A.IsMatch(ip) || Define.REGEX_IP_LAN_B.IsMatch(ip) || Define.REGEX_IP_LAN_C.IsMatch(ip))
                             {
-                                al.Add(ip);
+                                ips.Add(ip);
                             }
                             else
                             {
@@ -114,7 +114,7 @@ namespace XFrame.Util
                             }
                         }
                     }
-                    al.Sort(delegate(string ip1, string ip2)
+                    ips.Sort(delegate(string ip1, string ip2)
                                 {
                                     var ips1 = ip1.Split('.');
                                     var ips2 = ip2.Split('.');
@@ -141,11 +141,11 @@ namespace XFrame.Util
                                     }
                                     return 0;
                                 });
-                    if (al.Count == 0 && string.IsNullOrEmpty(defaultIp) == false)
+                    if (ips.Count == 0 && string.IsNullOrEmpty(defaultIp) == false)
                     {
-                        al.Add(defaultIp);
+                        ips.Add(defaultIp);
                     }
-                    _internalIp = string.Join(";", al.ToArray());
+                    _internalIp = string.Join(";", ips.ToArray());
                 }
                 return _internalIp;
             }

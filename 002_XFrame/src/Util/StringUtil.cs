@@ -69,9 +69,9 @@ namespace XFrame.Util
         {
             // Reads the first 8 of the GUID's 16 bytes as a long in the machine's byte order, so
             // the result can be negative.
-            byte[] macBytes = Guid.NewGuid().ToByteArray();
+            byte[] guidBytes = Guid.NewGuid().ToByteArray();
  
-            return BitConverter.ToInt64(macBytes, 0);
+            return BitConverter.ToInt64(guidBytes, 0);
         }
 
 
@@ -391,17 +391,17 @@ namespace XFrame.Util
         ///
         public static int InArrayCount(string[] stringArray, string findString)
         {
-            int Count = 0;
-            foreach (string _str in stringArray)
+            int count = 0;
+            foreach (string item in stringArray)
             {
                 // The comparison is ordinal and ignores case, so "ABC" counts as "abc". A null
                 // element throws when Equals is called on it.
-                if (_str.Equals(findString, StringComparison.OrdinalIgnoreCase))
+                if (item.Equals(findString, StringComparison.OrdinalIgnoreCase))
                 {
-                    Count += 1;
+                    count += 1;
                 }
             }
-            return Count;
+            return count;
         }
 
         public static string MergeStringArrayWithSign(this string[] strArray, string sign = "")

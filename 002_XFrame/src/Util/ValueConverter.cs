@@ -66,12 +66,12 @@ namespace XFrame.Util
         {
             if (ValueChecker.IsEmpty(source)) return string.Empty;
             string[] strs = source.Split('_');
-            bool isAfterSqlFormMethodPost = strs.Length > 1;
-            string r = ToCamelCase(strs[0], isAfterSqlFormMethodPost);
+            bool forceLowerCase = strs.Length > 1;
+            string r = ToCamelCase(strs[0], forceLowerCase);
 
             for (int i = 1; i < strs.Length; i++)
             {
-                r += ToPascalCase(strs[i], isAfterSqlFormMethodPost);
+                r += ToPascalCase(strs[i], forceLowerCase);
             }
             return r;
         }
@@ -84,12 +84,12 @@ namespace XFrame.Util
         {
             if (ValueChecker.IsEmpty(source)) return string.Empty;
             string[] strs = source.Split('_');
-            bool isAfterSqlFormMethodPost = strs.Length > 1;
-            string r = ToPascalCase(strs[0], isAfterSqlFormMethodPost);
+            bool forceLowerCase = strs.Length > 1;
+            string r = ToPascalCase(strs[0], forceLowerCase);
 
             for (int i = 1; i < strs.Length; i++)
             {
-                r += ToPascalCase(strs[i], isAfterSqlFormMethodPost);
+                r += ToPascalCase(strs[i], forceLowerCase);
             }
             return r;
         }
