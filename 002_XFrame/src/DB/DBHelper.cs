@@ -433,8 +433,7 @@ namespace XFrame.DB
         /// <returns></returns>
         public DataTable ExecuteDataTable(string sql, IDbDataParameter[] parameters, int commTime = 0) {
             DataSet ds = ExecuteDataSet(sql, parameters, commTime);
-            DataTable dt = (ds.Tables.Count > 0) ? ds.Tables[0] : CreateDataTable();
-            return dt;
+            return (ds.Tables.Count > 0) ? ds.Tables[0] : CreateDataTable();
         }
 
         /// <summary>
@@ -485,8 +484,7 @@ namespace XFrame.DB
         /// <param name="parameters"></param>
         /// <returns></returns>
         public string ExecuteString(string sql,IDbDataParameter[] parameters) {
-            object obj = ExecuteScalar(sql, parameters);
-            return _c.IfNull(obj);
+            return _c.IfNull(ExecuteScalar(sql, parameters));
         }
 
         /// <summary>
@@ -661,8 +659,7 @@ namespace XFrame.DB
         /// <returns></returns>
         public DataTable GetTables(string tableType) {
             TestConnect();
-            DataTable dt = Connection.GetSchema("Tables", new string[] {null, null, null, tableType});
-            return dt;
+            return Connection.GetSchema("Tables", new string[] {null, null, null, tableType});
         }
 
         /// <summary>

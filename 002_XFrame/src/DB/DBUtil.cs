@@ -187,8 +187,7 @@ namespace XFrame.DB
                 PropertyColumn pk = et.PropertyColumns.Values.FirstOrDefault(p => string.Equals(p.PropertyName, "ID", System.StringComparison.OrdinalIgnoreCase));
                 IDbDataParameter parameter = new SqlParameter("@" + pk.ColumnName, pk.Property.GetValue(data, null));
                 paramers.Add(parameter);
-                string whereSql = string.Format(" {0}={1}", pk.ColumnName, parameter.ParameterName);
-                return whereSql;
+                return string.Format(" {0}={1}", pk.ColumnName, parameter.ParameterName);
             }
             return Provider.GetUpdateLimit(data, et, paramers);
         }

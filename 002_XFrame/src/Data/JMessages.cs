@@ -33,9 +33,7 @@ namespace XFrame.Data
         /// <param name="description"></param>
         public void Add(string description)
         {
-            var jm = new JMessage(description);
-
-            Add(jm);
+            Add(new JMessage(description));
         }
 
         /// <summary>
@@ -44,9 +42,7 @@ namespace XFrame.Data
         /// <param name="exception"></param>
         public void Add(Exception exception)
         {
-            var jm = new JMessage(exception);
-
-            Add(jm);
+            Add(new JMessage(exception));
         }
 
         /// <summary>
@@ -56,9 +52,7 @@ namespace XFrame.Data
         /// <param name="exception"></param>
         public void Add(string description, Exception exception)
         {
-            var jm = new JMessage(description, exception);
-
-            Add(jm);
+            Add(new JMessage(description, exception));
         }
 
         /// <summary>
@@ -72,9 +66,7 @@ namespace XFrame.Data
                 return;
             }
 
-            var ms = messages.ToList();
-
-            ms.ForEach(message => Add(message));
+            messages.ToList().ForEach(message => Add(message));
         }
 
         /// <summary>

@@ -98,8 +98,7 @@ namespace XFrame.Security
 
             Byte[] signedBytes = rsaPrivate.SignData(clearBytes, "MD5");
 
-            string signedString = Convert.ToBase64String(signedBytes, Base64FormattingOptions.InsertLineBreaks);
-            return signedString;
+            return Convert.ToBase64String(signedBytes, Base64FormattingOptions.InsertLineBreaks);
         }
 	}
 

@@ -58,8 +58,7 @@ namespace XFrame.Security
             Array.Copy(enc, 0, tmp, 0, c1Length);
             Array.Copy(enc, enc.Length - c3Length, tmp, c1Length, c3Length);
             Array.Copy(enc, c1Length, tmp, c1Length + c3Length, enc.Length - c1Length - c3Length);
-            byte[] japanRes = tmp;
-            return Base64.ToBase64String(japanRes);
+            return Base64.ToBase64String(tmp);
         }
         /// <summary>
         /// sm2公钥加密

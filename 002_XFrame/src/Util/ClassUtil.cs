@@ -70,8 +70,7 @@ namespace XFrame.Util
                     {
                         name += ", ";
                     }
-                    string sname = GetTypeName(types[i]);
-                    name += sname;
+                    name += GetTypeName(types[i]);
                 }
 
                 name += ">";
@@ -158,8 +157,7 @@ namespace XFrame.Util
             {
                 Assembly  assembly = Assembly.LoadFrom(fileName);
                 //根据完整类型名称进行实例化
-                object tmp = assembly.CreateInstance(type);
-                return tmp;
+                return assembly.CreateInstance(type);
             }
             catch (Exception ex)
             {
@@ -847,9 +845,7 @@ namespace XFrame.Util
         /// <returns></returns>
         public static string GetFullVersion(Assembly assembly)
         {
-            string info = string.Format("{0} [{1}]", GetAssemblyInfo(AssemblyTypeEnum.Version, assembly), GetAssemblyInfo(AssemblyTypeEnum.CreateDate, assembly));
-
-            return info;
+            return string.Format("{0} [{1}]", GetAssemblyInfo(AssemblyTypeEnum.Version, assembly), GetAssemblyInfo(AssemblyTypeEnum.CreateDate, assembly));
         }
 
         /// <summary>
@@ -948,9 +944,7 @@ namespace XFrame.Util
         /// <returns></returns>
         public static AttributeCollection GetAttributes(Type type)
         {
-            AttributeCollection attributes = TypeDescriptor.GetAttributes(type);
-
-            return attributes;
+            return TypeDescriptor.GetAttributes(type);
         }
 
         /// <summary>

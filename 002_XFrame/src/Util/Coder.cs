@@ -33,8 +33,7 @@ namespace XFrame.Util
             if (_randomIndex >= 10000)
                 _randomIndex = 0;
             _randomIndex++;
-            var r = new Random(_randomIndex + (int)DateTime.Now.Ticks);
-            return r;
+            return new Random(_randomIndex + (int)DateTime.Now.Ticks);
         }
 
         /// <summary>
@@ -46,8 +45,7 @@ namespace XFrame.Util
             if (_uniqueIndex >= 10000)
                 _uniqueIndex = 0;
             _uniqueIndex++;
-            string id = "ID_" + DateTime.Now.ToString("yyyyMMddHHmmssfffffff").Replace("+", "_") + "_" + _uniqueIndex;
-            return id;
+            return "ID_" + DateTime.Now.ToString("yyyyMMddHHmmssfffffff").Replace("+", "_") + "_" + _uniqueIndex;
         }
 
         /// <summary>
@@ -500,10 +498,7 @@ namespace XFrame.Util
                 hashWithSaltBytes[hashBytes.Length + i] = saltBytes[i];
 
             // Convert result into a base64-encoded string.
-            var hashValue = Convert.ToBase64String(hashWithSaltBytes);
-
-            // Return the result.
-            return hashValue;
+            return Convert.ToBase64String(hashWithSaltBytes);
         }
 
         /// <summary>
@@ -617,8 +612,7 @@ namespace XFrame.Util
         {
             var md = MD5.Create();
             byte[] hashBytes = md.ComputeHash(Encoding.UTF8.GetBytes(data));
-            var target = Convert.ToBase64String(hashBytes);
-            return target;
+            return Convert.ToBase64String(hashBytes);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace XFrame.Util
                     List<EnumDescriptionAttribute> items = ClassUtil.FindAttributes<EnumDescriptionAttribute>(fi);
                     if (items.Count > 0)
                     {
-                        EnumDescriptionAttribute edt = (EnumDescriptionAttribute)items[0];
+                        EnumDescriptionAttribute edt = items[0];
                         if (_v.IsNotEmpty(edt.Value))
                         {
                             //如果缓存没有该值，则添加到缓存中

@@ -202,9 +202,8 @@ namespace XFrame.Util
         {
 
             if (ValueChecker.IsEmpty(source)) return string.Empty;
-            string target = source;
             // Doubles each apostrophe, so "O'Brien" becomes "O''Brien".
-            return target.Replace("'", "''");
+            return source.Replace("'", "''");
         }
 
         /// <summary>
@@ -980,7 +979,6 @@ namespace XFrame.Util
         /// <returns></returns>
         public static string FileToBase64String(Stream file)
         {
-            string result = string.Empty;
             var bytes = new byte[file.Length];
             // The whole stream is read from its start and then closed, so the caller cannot use it
             // afterwards. Its length must fit in an int.
@@ -989,8 +987,7 @@ namespace XFrame.Util
             while (read < bytes.Length && (count = file.Read(bytes, read, bytes.Length - read)) > 0)
                 read += count;
             file.Close();
-            result = Convert.ToBase64String(bytes);
-            return result;
+            return Convert.ToBase64String(bytes);
         }
 
         /// <summary>
@@ -1003,8 +1000,7 @@ namespace XFrame.Util
             // Invalid Base64 throws FormatException here. The returned stream wraps the decoded
             // bytes and starts at position 0.
             byte[] bytes = Convert.FromBase64String(base64String);
-            var result = new MemoryStream(bytes);
-            return result;
+            return new MemoryStream(bytes);
         }
 
         public static void Base64StringToFile(string filePath, string base64)

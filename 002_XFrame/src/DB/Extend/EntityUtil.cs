@@ -37,7 +37,7 @@ namespace XFrame.DB.Extend
 				var attr = attrs[0] as TableAttribute;
 				tableName = _v.IsNotEmpty(attr.TableName) ? attr.TableName : tableName;
 				order = _v.IsNotEmpty(attr.DefaultOrder) ? attr.DefaultOrder : order;
-				isTable = ((TableAttribute)attrs[0]).IsTable;
+				isTable = attr.IsTable;
 			}
 			
 			
