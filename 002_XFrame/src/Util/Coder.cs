@@ -323,12 +323,12 @@ namespace XFrame.Util
                 using (DESCryptoServiceProvider descsp = new DESCryptoServiceProvider())
                 {
                     byte[] srcByte = Encoding.UTF8.GetBytes(srcText);
-                    MemoryStream MStream = new MemoryStream();
-                    CryptoStream CStream = new CryptoStream(MStream, descsp.CreateEncryptor(key, iv), CryptoStreamMode.Write);
-                    CStream.Write(srcByte, 0, srcByte.Length);
+                    MemoryStream mStream = new MemoryStream();
+                    CryptoStream cStream = new CryptoStream(mStream, descsp.CreateEncryptor(key, iv), CryptoStreamMode.Write);
+                    cStream.Write(srcByte, 0, srcByte.Length);
 
-                    CStream.FlushFinalBlock();
-                    encryptText = Convert.ToBase64String(MStream.ToArray()); //加密后的byte数组
+                    cStream.FlushFinalBlock();
+                    encryptText = Convert.ToBase64String(mStream.ToArray()); //加密后的byte数组
                 }
             }
             catch
